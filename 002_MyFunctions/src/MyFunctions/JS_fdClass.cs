@@ -1,0 +1,209 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace ActuarialFunctions
+{
+    internal class JS_fdClass
+    {
+
+        private double[] interet = null;
+        private double age1 = 0;
+        private double[] lx1 = null;
+        private double age2 = 0;
+        private double[] lx2 = null;
+        private double differe = 0;
+        private double garantie = 0;
+        private double annpaye = 0;
+        private double[] indexation = null;
+        private double first_age_index = 0;
+        private double fraction_first_index = 0;
+        private double freq = 0;
+        private bool due = false;
+        private bool qxpre1 = false;
+        private bool qxpre2 = false;
+        private double continuation_rate;
+        private double freq_inc;
+        private double inc;
+        private double lx1_base;
+        private double lx2_base;
+
+        // Variables used within the loops.
+        private double tmp = 0, index_year = 0, fia = 0, age1_tmp = 0, age2_tmp = 0;
+        private double index_cumul = 1, index_cumul_prev_year = 1;
+        private int total_payments = 0;
+
+        private int nbPaimentsAvantIndexation;
+        private bool must_index;
+        private int periods_after_deferred;
+
+
+        // to store prests
+        List<double> prests = null;
+        // to store indexes
+        List<double> indexes = null;
+
+        public JS_fdClass(double[] interet, double age1, double[] lx1, double age2, double[] lx2, double differe, double garantie,
+            double annpaye, double[] indexation,
+            double first_age_index, double fraction_first_index, double freq, bool due, bool qxpre1,
+            bool qxpre2, double continuation_rate, int total_payments)
+        {
+            prests = new List<double>();
+            indexes = new List<double>();
+
+            this.age1 = age1;
+            this.lx1 = lx1;
+            this.interet = interet;
+            this.age2 = age2;
+            this.lx2 = lx2;
+            this.garantie = garantie;
+            this.differe = differe;
+            this.annpaye = annpaye;
+            this.indexation = indexation;
+            this.first_age_index = first_age_index;
+            this.fraction_first_index = fraction_first_index;
+            this.freq = freq;
+            this.due = due;
+            this.qxpre1 = qxpre1;
+            this.qxpre2 = qxpre2;
+            this.continuation_rate = continuation_rate;
+
+            freq_inc = 1 / freq;
+            inc = !due ? -freq_inc : 0;
+
+            lx1_base = Utility.interpolateLx(lx1, age1 + differe);
+            lx2_base = Utility.interpolateLx(lx2, age2 + differe);
+
+            must_index = Utility.IsIndexed(indexation);
+
+            periods_after_deferred = periods_after_deferred;
+
+            tmp = 0.0;
+            if (first_age_index == -1)
+            {
+                tmp = age1 + differe + 1.0;
+            }
+            else
+            {
+                tmp = Math.Max(age1 + differe, first_age_index);
+            }
+
+            // Number of payment before first indexation
+            double aux = freq * (tmp - age1 - differe);
+            double aux1 = Math.Round(aux);
+            if ((aux1 - aux) < 0.0000001)
+            {
+                aux = aux1;
+            }
+            nbPaimentsAvantIndexation = (int)(1 + Math.Ceiling(aux));
+            fia = (Math.Ceiling(aux) / freq) + age1 + differe;
+
+            this.total_payments = total_payments;
+            age1_tmp = age1 + differe;
+            age2_tmp = age2 + differe;
+            // Compute all annuity first due on annuity payment dates
+            computeAllPrest();
+        }
+
+        public void computeAllPrest()
+        {
+            prests.Add(0);
+            indexes.Add(1);
+            for (int i = 1; i <= total_payments; i++)
+            {
+                prests.Add(computePrest(i));
+            }
+        }
+
+        public double getSum()
+        {
+            return prests.Sum();
+        }
+
+        public double computePrest(int numPaiment)
+        {
+
+            if (lx1_base == 0 || lx2_base == 0)
+            {
+                return 0.0;
+            }
+
+            double prest;
+
+            // Add one payment to the ages of individuals.
+            if ((numPaiment != 1 && due) || (!due))
+            {
+                periods_after_deferred++;
+
+                double temp = differe + (double)periods_after_deferred / freq;
+
+                age1_tmp = age1 + temp;
+                age2_tmp = age2 + temp;
+            }
+
+            double l1 = Utility.interpolateLx(lx1, age1_tmp);
+            double l2 = Utility.interpolateLx(lx2, age2_tmp);
+
+            if (l1 == 0 || l2 == 0)
+            {
+                return 0.0;
+            }
+
+            double vt = Utility.VT(interet, age1_tmp - age1);
+
+            double p1 = l1 / lx1_base;
+            double p2 = l2 / lx2_base;
+            double p3 = p1 * p2 + continuation_rate * ((1 - p1) * p2 + (1 - p2) * p1);
+
+            // Compute index for current time
+            tmp = 1.0;
+            if (must_index)
+            {
+                if (numPaiment >= nbPaimentsAvantIndexation || nbPaimentsAvantIndexation == 1)
+                {
+                    if ((numPaiment - nbPaimentsAvantIndexation) / freq == (int)((numPaiment - nbPaimentsAvantIndexation) / freq))
+                    {
+                        index_cumul = 1 / Utility.VT(indexation, age1_tmp - age1);
+                        index_cumul_prev_year = 1 / Utility.VT(indexation, age1_tmp - 1 - age1);
+                        index_year = (index_cumul / index_cumul_prev_year - 1);
+                        if (numPaiment == nbPaimentsAvantIndexation)
+                        {
+                            tmp = 1 + index_year * fraction_first_index;
+                        }
+                        else
+                        {
+                            tmp = 1 + index_year;
+                        }
+                    }
+                }
+            }
+
+            indexes.Add(indexes[numPaiment - 1] * tmp);
+
+            double s2 = indexes[numPaiment];
+
+            double part_surv = 0.0;
+
+            // Compute only up to last annuity payment date
+            if (numPaiment / freq > annpaye)
+            {
+                prest = 0.0;
+            }
+            else
+            {
+                double durrente = (double)periods_after_deferred / freq;
+
+                part_surv = p3;
+
+                if ((due && durrente < garantie) || (!due && durrente <= garantie))
+                {
+                    part_surv = 1;
+                }
+
+                prest = part_surv * vt * s2;
+            }
+            return prest;
+        }
+    }
+
+}
