@@ -1,0 +1,133 @@
+using System;
+using System.Linq;
+using Xunit;
+
+namespace ActuarialExcelAddin.Tests
+{
+    /// <summary>
+    /// The worksheet functions, typed in a cell as a user would, with the maker's data workbooks replaced by small made-up ones.
+    /// </summary>
+    public class FunctionsTests : HostFixture
+    {
+        void StatBook() => DataBook("Belvevel Stat.xlsm", "CPPStat", new[]
+        {
+            new object[] { 2020, 58700, 14110 },
+            new object[] { 2021, 61600, 14445 },
+        }, "CPPStat", "A1:C2");
+
+        static double Q(int age, int sex) => Math.Min(1, (sex == 1 ? 0.0005 : 0.0003) * Math.Exp(0.08 * age));
+
+        void QxBook() => DataBook("Belvevel Qx.xlsm", "Qx",
+            Enumerable.Range(1, 120).Select(a => new object[] { Q(a, 1), Q(a, 2) }).ToArray(), "UP94ICAQ1", "A1:A120", "UP94ICAQ2", "B1:B120");
+
+        [Fact]
+        public void AddInOpen_ErrorShowsValue()
+        {
+            Assert.Equal("#VALUE!", Eval("=CPP(2020,1)"));   // no statistics workbook open
+            StatBook();
+            Assert.Equal("#VALUE!", Eval("=CPP(2031,1)"));   // a year the table lacks
+        }
+
+        [Fact]
+        public void Dates()
+        {
+            Assert.Equal(new DateTime(2021, 1, 31).AddDays(183).ToOADate(), Eval("=AddDate(DATE(2020,1,31),1.5)"));  // half a year: 365.25 / 2 days
+            Assert.Equal(new DateTime(2020, 5, 29).ToOADate(), Eval("=LastDayOfMonth(DATE(2020,5,10),TRUE)"));
+            Assert.Equal(2.0, Eval("=zDur(DATE(2018,3,1),DATE(2020,3,1))"));
+        }
+
+        [Fact]
+        public void Annuities_CertainIsMonthlyDue()
+        {
+            double v = 1 / 1.05;
+            double expected = Enumerable.Range(0, 120).Sum(k => Math.Pow(v, k / 12.0)) / 12;
+            Assert.Equal(expected, (double)Eval("=CERTAIN(0.05,10)"), 9);
+        }
+
+        [Fact]
+        public void MortalityTables_TpxFromTheQxRates()
+        {
+            QxBook();
+            double expected = Enumerable.Range(61, 10).Aggregate(1.0, (p, a) => p * (1 - Q(a, 1)));
+            Assert.Equal(expected, (double)Eval("=TPX(60,LX(1),10)"), 12);
+            double unisex = Enumerable.Range(61, 10).Aggregate(1.0, (p, a) => p * (1 - (0.75 * Q(a, 1) + 0.25 * Q(a, 2))));
+            Assert.Equal(unisex, (double)Eval("=TPX(60,LX(1.25),10)"), 12);
+        }
+
+        [Fact]
+        public void CanadianStatistics_Cpp()
+        {
+            StatBook();
+            Assert.Equal(58700.0, Eval("=CPP(2020,1)"));
+            Assert.Equal(14445.0, Eval("=CPP(2021,2)"));
+            Assert.Equal(0.0, Eval("=CPP(1800,1)"));
+        }
+
+        [Fact]
+        public void Earnings_BestAverage()
+        {
+            host.Type("Sheet1!B1=10");
+            host.Type("Sheet1!B2=40");
+            host.Type("Sheet1!B3=30");
+            host.Type("Sheet1!B4=20");
+            Assert.Equal(35.0, Eval("=BestAverageEarnings(2,0,B1:B4)"));
+        }
+
+        [Fact]
+        public void Vectors_ScalMulThenSum()
+        {
+            host.Type("Sheet1!B1=1");
+            host.Type("Sheet1!B2=2");
+            host.Type("Sheet1!B3=4");
+            Assert.Equal(14.0, Eval("=VecSum(ScalMul(B1:B3,2))"));
+        }
+
+        [Fact]
+        public void StringsAndFormats()
+        {
+            Assert.Equal("John Doe", Eval("=InvName(\"Doe, John\")"));
+            Assert.Equal("John Doe", Eval("=InvName(\"Doe; John\",\";\")"));
+            Assert.Equal("Emile", Eval("=CleanString(\"Émile!\")"));
+        }
+
+        [Fact]
+        public void UserStatistics_YearlyStat()
+        {
+            DataBook("my_garmerex.xlsm", "yearly", new[]
+            {
+                new object[] { "StatNo", 7 },
+                new object[] { "Name", "Bonus" },
+                new object[] { "Info Type", "real number" },
+                new object[] { "Start", 2019 },
+                new object[] { "End", 2021 },
+                new object[] { 2020, 1.5 },
+            }, "yearlyStat", "A1:B6");
+            Assert.Equal(1.5, Eval("=YearlyStat(2020,7,0)"));
+            Assert.Equal("Bonus", Eval("=YearlyStat(2020,7,1)"));
+            Assert.Equal("n/a", Eval("=YearlyStat(2022,7,0)"));
+            Assert.Equal("n/a", Eval("=YearlyStat(2020,8,0)"));   // no such statistic
+        }
+
+        [Fact]
+        public void MarketQuote_EndOfMonth()
+        {
+            DataBook("Belvevel Stocks.xlsm", "Quotes", new[]
+            {
+                new object[] { 202002, 100.0, 7.0 },
+                new object[] { 202003, 90.0, 8.0 },
+            }, "Quotes", "A1:C2");
+            Assert.Equal(8.0, Eval("=MarketQuote(DATE(2020,3,31),2)"));
+        }
+
+        [Fact]
+        public void MissingArguments_TakeTheirDefaults()
+        {
+            StatBook();
+            Assert.Equal(58700.0, Eval("=CPP(2020)"));                       // object missing: ExcelMissing, code 1
+            Assert.Equal(58700.0, Eval("=CPP(2020,Z9)"));                    // object on an empty cell: ExcelEmpty, code 1
+            Assert.Equal(new DateTime(2020, 3, 1).ToOADate(), Eval("=FirstDayOfMonth(DATE(2020,2,10))"));
+            Assert.Equal(new DateTime(2020, 2, 29).ToOADate(), Eval("=LastDayOfMonth(DATE(2020,2,10))")); // bool missing: false
+            Assert.Equal("John Doe", Eval("=InvName(\"Doe, John\",Z9)"));     // string empty: "", then the comma
+        }
+    }
+}
