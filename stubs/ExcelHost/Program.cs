@@ -1,6 +1,6 @@
-// ExcelHost: the stand-in for Excel. It opens workbooks in the Excel stand-in, loads the add-ins as Excel and Excel-DNA would,
-// types the given cells, recalculates, prints the cells and saves the active workbook.
-// Usage: ExcelHost <workbook.xlsx|.xlsm>... [Sheet!A1=value|Sheet!A1==formula]...
+// ExcelHost: the stand-in for Excel. It opens workbooks in the Excel stand-in, loads the add-ins as Excel, VSTO and Excel-DNA would,
+// prints the ribbon, types the given cells, clicks the given ribbon controls, recalculates, prints the cells and saves the active workbook.
+// Usage: ExcelHost <workbook.xlsx|.xlsm>... [Sheet!A1=value|Sheet!A1==formula]... [ribbon control id]...
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -83,7 +83,23 @@ namespace ExcelHost
 
         static string Show(object value) => value is double d ? d.ToString("G15", CultureInfo.InvariantCulture) : Convert.ToString(value, CultureInfo.InvariantCulture);
 
-        public void Close() => functions.AutoClose();
+        /// <summary>
+        /// Starts the ribbon add-in as VSTO does, and takes the ribbon it hands to Office.
+        /// </summary>
+        public Ribbon StartRibbonAddIn()
+        {
+            AddIn = new ActuarialExcelAddin.ThisAddIn(Application);
+            AddIn.OnStartup();
+            return new Ribbon(AddIn.CreateRibbonExtensibilityObject());
+        }
+
+        public ActuarialExcelAddin.ThisAddIn AddIn { get; private set; }
+
+        public void Close()
+        {
+            AddIn?.OnShutdown();
+            functions.AutoClose();
+        }
 
         [STAThread]
         public static int Main(string[] args)
@@ -99,8 +115,12 @@ namespace ExcelHost
                 host.Open(path);
             Workbook active = host.Application.Workbooks[1];
             active.Activate();
+            Ribbon ribbon = host.StartRibbonAddIn();
+            Console.Write(ribbon.Show());
             foreach (string cell in args.Where(IsCell))
                 host.Type(cell);
+            foreach (string control in args.Where(a => !IsCell(a) && !books.Contains(a)))
+                ribbon.Click(control);
             host.Application.Calculate();
             Console.Write(Print(active));
             active.Save();

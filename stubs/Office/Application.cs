@@ -12,6 +12,8 @@ namespace Microsoft.Office.Interop.Excel
     public class Application
     {
         internal readonly List<KeyValuePair<string, ExcelFunction>> functions = new List<KeyValuePair<string, ExcelFunction>>();
+        internal XlRange clipboard;
+        System.Windows.Forms.Form window;
 
         public Application()
         {
@@ -28,6 +30,48 @@ namespace Microsoft.Office.Interop.Excel
         public Workbook ActiveWorkbook { get; internal set; }
 
         public dynamic ActiveSheet => ActiveWorkbook?.ActiveSheet;
+
+        public Sheets Sheets => ActiveWorkbook.Sheets;
+
+        public Sheets Worksheets => ActiveWorkbook.Worksheets;
+
+        public Names Names => ActiveWorkbook.Names;
+
+        public Window ActiveWindow => ActiveWorkbook.Windows[1];
+
+        /// <summary>
+        /// The active sheet's selection, and its active cell.
+        /// </summary>
+        public dynamic Selection => Range[ActiveSheet.ws.View.SelectedRange];
+
+        public Range ActiveCell => Range[ActiveSheet.ws.View.ActiveCell];
+
+        public Range Cells => Range;
+
+        public Range Rows => Range.Rows;
+
+        public Range Columns => Range.Columns;
+
+        public bool ScreenUpdating { get; set; } = true;
+
+        public bool DisplayAlerts { get; set; } = true;
+
+        public dynamic StatusBar { get; set; } = false;
+
+        public double InchesToPoints(double Inches) => Inches * 72;
+
+        /// <summary>
+        /// The handle of Excel's main window: a real, hidden window, so that forms can take it as their owner.
+        /// </summary>
+        public int Hwnd
+        {
+            get
+            {
+                if (window == null)
+                    window = new System.Windows.Forms.Form() { ShowInTaskbar = false };
+                return window.Handle.ToInt32();
+            }
+        }
 
         /// <summary>
         /// The active sheet's cells: Range[..] reads a reference as Excel does, from the active sheet.

@@ -4,9 +4,9 @@ using System;
 using System.Collections.Generic;
 using System.Dynamic;
 using System.Globalization;
-using System.Linq;
 using System.Reflection;
 using OfficeOpenXml;
+using OfficeOpenXml.Style;
 
 namespace Microsoft.Office.Interop.Excel
 {
@@ -18,16 +18,70 @@ namespace Microsoft.Office.Interop.Excel
         dynamic Value { get; set; }
         dynamic Value2 { get; set; }
         dynamic Formula { get; set; }
+        dynamic FormulaR1C1 { get; set; }
         int Row { get; }
         int Column { get; }
         int Count { get; }
         Range Rows { get; }
         Range Columns { get; }
+        Range Cells { get; }
+        Range EntireColumn { get; }
         string Address { get; }
         Worksheet Worksheet { get; }
+        RangeIndexer End { get; }
+        Range get_End(XlDirection Direction);
+        RangeIndexer Offset { get; }
+        Borders Borders { get; }
+        Font Font { get; }
+        Interior Interior { get; }
+        Comment Comment { get; }
+        dynamic NumberFormat { get; set; }
+        dynamic HorizontalAlignment { get; set; }
+        dynamic VerticalAlignment { get; set; }
+        dynamic WrapText { get; set; }
+        dynamic Select();
+        dynamic Activate();
+        dynamic Copy(object Destination = null);
+        dynamic PasteSpecial(XlPasteType Paste = XlPasteType.xlPasteValues, XlPasteSpecialOperation Operation = XlPasteSpecialOperation.xlPasteSpecialOperationNone, object SkipBlanks = null, object Transpose = null);
+        dynamic AutoFill(Range Destination, object Type = null);
+        dynamic AutoFilter();
+        dynamic AutoFit();
+        Comment AddComment(object Text = null);
     }
 
-    public class XlRange : DynamicObject, Range
+    /// <summary>
+    /// Late-bound members resolve without regard to case, as through COM's IDispatch.
+    /// </summary>
+    public abstract class LateBound : DynamicObject
+    {
+        PropertyInfo Property(string name) => GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+
+        public override bool TryGetMember(GetMemberBinder binder, out object result)
+        {
+            result = Property(binder.Name)?.GetValue(this);
+            return Property(binder.Name) != null;
+        }
+
+        public override bool TrySetMember(SetMemberBinder binder, object value)
+        {
+            Property(binder.Name)?.SetValue(this, value);
+            return Property(binder.Name) != null;
+        }
+    }
+
+    /// <summary>
+    /// An indexed property: End[direction], Offset[rows, columns].
+    /// </summary>
+    public class RangeIndexer
+    {
+        readonly Func<object, object, Range> get;
+
+        internal RangeIndexer(Func<object, object, Range> get) { this.get = get; }
+
+        public Range this[object Index1, object Index2 = null] => get(Index1, Index2);
+    }
+
+    public class XlRange : LateBound, Range
     {
         internal readonly Application app;
         internal readonly Worksheet Sheet;
@@ -40,14 +94,16 @@ namespace Microsoft.Office.Interop.Excel
         {
             this.app = app;
             Sheet = sheet;
-            Row1 = Math.Min(row1, row2);
-            Col1 = Math.Min(col1, col2);
+            Row1 = Math.Max(1, Math.Min(row1, row2));
+            Col1 = Math.Max(1, Math.Min(col1, col2));
             Row2 = Math.Min(Math.Max(row1, row2), ExcelPackage.MaxRows);
             Col2 = Math.Min(Math.Max(col1, col2), ExcelPackage.MaxColumns);
             this.unit = unit;
         }
 
         ExcelWorksheet ws => Sheet.ws;
+
+        ExcelRange cells => ws.Cells[Row1, Col1, Row2, Col2];
 
         internal int LastRow => Row2;
 
@@ -83,6 +139,12 @@ namespace Microsoft.Office.Interop.Excel
 
         public Range Columns => new XlRange(app, Sheet, Row1, Col1, Row2, Col2, Unit.Columns);
 
+        public Range Cells => new XlRange(app, Sheet, Row1, Col1, Row2, Col2);
+
+        public Range EntireColumn => new XlRange(app, Sheet, 1, Col1, ExcelPackage.MaxRows, Col2);
+
+        public Worksheet Worksheet => Sheet;
+
         /// <summary>
         /// As Excel writes it: "$B$3", "$A$1:$C$4".
         /// </summary>
@@ -90,7 +152,41 @@ namespace Microsoft.Office.Interop.Excel
 
         static string CellAddress(int row, int col) => "$" + ExcelCellAddress.GetColumnLetter(col) + "$" + row;
 
-        public Worksheet Worksheet => Sheet;
+        /// <summary>
+        /// The cell Ctrl+arrow reaches from the top-left cell: the end of its block, or the start of the next one.
+        /// </summary>
+        public RangeIndexer End => new RangeIndexer((direction, unused) => get_End((XlDirection)direction));
+
+        public Range get_End(XlDirection Direction)
+        {
+            int dr = Direction == XlDirection.xlDown ? 1 : Direction == XlDirection.xlUp ? -1 : 0;
+            int dc = Direction == XlDirection.xlToRight ? 1 : Direction == XlDirection.xlToLeft ? -1 : 0;
+            int lastRow = ws.Dimension?.End.Row ?? 0, lastCol = ws.Dimension?.End.Column ?? 0;
+            Func<int, int, bool> filled = (r, c) => r >= 1 && c >= 1 && r <= lastRow && c <= lastCol && ws.GetValue(r, c) != null;
+            int row = Row1, col = Col1;
+            if (filled(row, col) && filled(row + dr, col + dc))
+            {
+                while (filled(row + dr, col + dc)) { row += dr; col += dc; }
+            }
+            else
+            {
+                do { row += dr; col += dc; }
+                while (!filled(row, col) && row >= 1 && col >= 1 && row <= Math.Min(lastRow, ExcelPackage.MaxRows) && col <= Math.Min(lastCol, ExcelPackage.MaxColumns));
+                if (!filled(row, col))
+                {
+                    row = dr > 0 ? ExcelPackage.MaxRows : dr < 0 ? 1 : row;
+                    col = dc > 0 ? ExcelPackage.MaxColumns : dc < 0 ? 1 : col;
+                }
+            }
+            return new XlRange(app, Sheet, row, col, row, col);
+        }
+
+        public RangeIndexer Offset => new RangeIndexer((rows, columns) =>
+        {
+            int dr = rows is Missing || rows == null ? 0 : Convert.ToInt32(rows);
+            int dc = columns is Missing || columns == null ? 0 : Convert.ToInt32(columns);
+            return new XlRange(app, Sheet, Row1 + dr, Col1 + dc, Row2 + dr, Col2 + dc);
+        });
 
         /// <summary>
         /// As Excel gives it: a number as double, a date as DateTime, an empty cell as null; more than one cell as a 1-based object[,].
@@ -98,7 +194,7 @@ namespace Microsoft.Office.Interop.Excel
         public dynamic Value
         {
             get => Read((r, c) => CellValue(r, c));
-            set => Write(value);
+            set => Write((object)value, SetCell);
         }
 
         /// <summary>
@@ -107,7 +203,7 @@ namespace Microsoft.Office.Interop.Excel
         public dynamic Value2
         {
             get => Read((r, c) => CellValue(r, c) is DateTime d ? d.ToOADate() : CellValue(r, c));
-            set => Write(value);
+            set => Write((object)value, SetCell);
         }
 
         /// <summary>
@@ -116,7 +212,22 @@ namespace Microsoft.Office.Interop.Excel
         public dynamic Formula
         {
             get => Read((r, c) => string.IsNullOrEmpty(ws.Cells[r, c].Formula) ? CellValue(r, c) : "=" + ws.Cells[r, c].Formula);
-            set => Write(value);
+            set => Write((object)value, SetCell);
+        }
+
+        /// <summary>
+        /// The formula in R1C1 style: references relative to the cell (R[1]C[-1]) or absolute (R2C3).
+        /// </summary>
+        public dynamic FormulaR1C1
+        {
+            get => Read((r, c) => string.IsNullOrEmpty(ws.Cells[r, c].FormulaR1C1) ? CellValue(r, c) : "=" + ws.Cells[r, c].FormulaR1C1);
+            set => Write((object)value, (cell, v) =>
+            {
+                if (v is string s && s.StartsWith("="))
+                    cell.FormulaR1C1 = s.Substring(1);
+                else
+                    SetCell(cell, v);
+            });
         }
 
         object Read(Func<int, int, object> convert)
@@ -146,17 +257,20 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         /// <summary>
-        /// Writes a value, an object[,] of values, or a formula ("=...") into every cell, as typing would; then recalculates.
+        /// Writes a value, or an object[,] of values, into every cell; then recalculates while calculation is automatic.
         /// </summary>
-        void Write(object value)
+        void Write(object value, Action<ExcelRange, object> set)
         {
             for (int r = Row1; r <= Row2; r++)
                 for (int c = Col1; c <= Col2; c++)
-                    SetCell(ws.Cells[r, c], value is object[,] a ? a[r - Row1 + a.GetLowerBound(0), c - Col1 + a.GetLowerBound(1)] : value);
+                    set(ws.Cells[r, c], value is object[,] a ? a[r - Row1 + a.GetLowerBound(0), c - Col1 + a.GetLowerBound(1)] : value);
             if (app.Calculation == XlCalculation.xlCalculationAutomatic)
                 Sheet.book.Calculate();
         }
 
+        /// <summary>
+        /// As typing would: "=..." is a formula, a number in text is a number.
+        /// </summary>
         static void SetCell(ExcelRange cell, object value)
         {
             if (value is string s && s.StartsWith("=") && s.Length > 1)
@@ -174,7 +288,7 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         /// <summary>
-        /// The non-empty cells' values, row by row, within the sheet's used area.
+        /// The cells' values, row by row, within the sheet's used area.
         /// </summary>
         internal IEnumerable<object> UsedValues()
         {
@@ -187,20 +301,243 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         /// <summary>
-        /// Late-bound members resolve without regard to case, as through COM's IDispatch.
+        /// This range clipped to the sheet's used area (whole rows and columns are held as such by EPPlus otherwise).
         /// </summary>
-        public override bool TryGetMember(GetMemberBinder binder, out object result)
+        ExcelRange UsedCells => ws.Cells[Row1, Col1, Math.Max(Row1, Math.Min(Row2, ws.Dimension?.End.Row ?? 1)), Math.Max(Col1, Math.Min(Col2, ws.Dimension?.End.Column ?? 1))];
+
+        public Borders Borders => new Borders(cells.Style.Border);
+
+        public Font Font => new Font(cells.Style.Font);
+
+        public Interior Interior => new Interior(cells.Style.Fill);
+
+        public Comment Comment => new Comment(ws.Cells[Row1, Col1].Comment);
+
+        public Comment AddComment(object Text = null) => new Comment(ws.Cells[Row1, Col1].AddComment(Convert.ToString(Text), Environment.UserName));
+
+        public dynamic NumberFormat
         {
-            var p = GetType().GetProperty(binder.Name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
-            result = p?.GetValue(this);
-            return p != null;
+            get => cells.Style.Numberformat.Format;
+            set => cells.Style.Numberformat.Format = Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
-        public override bool TrySetMember(SetMemberBinder binder, object value)
+        public dynamic HorizontalAlignment
         {
-            var p = GetType().GetProperty(binder.Name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
-            p?.SetValue(this, value);
-            return p != null;
+            get => cells.Style.HorizontalAlignment;
+            set => cells.Style.HorizontalAlignment = (XlHAlign)value == XlHAlign.xlHAlignLeft ? ExcelHorizontalAlignment.Left : ExcelHorizontalAlignment.Right;
+        }
+
+        public dynamic VerticalAlignment
+        {
+            get => cells.Style.VerticalAlignment;
+            set => cells.Style.VerticalAlignment = ExcelVerticalAlignment.Bottom;
+        }
+
+        public dynamic WrapText
+        {
+            get => cells.Style.WrapText;
+            set => cells.Style.WrapText = (bool)value;
+        }
+
+        /// <summary>
+        /// Selects the range on its sheet, which becomes the active one; the top-left cell is the active cell.
+        /// </summary>
+        public dynamic Select()
+        {
+            Sheet.Activate();
+            ws.View.ActiveCell = ExcelCellAddress.GetColumnLetter(Col1) + Row1;
+            ws.View.SelectedRange = Address.Replace("$", "");
+            return true;
+        }
+
+        /// <summary>
+        /// Makes the cell active, within the selection when it is there, else selecting it.
+        /// </summary>
+        public dynamic Activate()
+        {
+            var selection = new ExcelAddressBase(ws.View.SelectedRange);
+            if (Sheet.book.ActiveSheet != Sheet || Row1 < selection.Start.Row || Row1 > selection.End.Row || Col1 < selection.Start.Column || Col1 > selection.End.Column)
+                return Select();
+            ws.View.ActiveCell = ExcelCellAddress.GetColumnLetter(Col1) + Row1;
+            ws.View.SelectedRange = selection.Address;
+            return true;
+        }
+
+        /// <summary>
+        /// Copies to a destination, or to the clipboard for a later PasteSpecial.
+        /// </summary>
+        public dynamic Copy(object Destination = null)
+        {
+            if (Destination is XlRange target)
+                cells.Copy(target.ws.Cells[target.Row1, target.Col1]);
+            else
+                app.clipboard = this;
+            return true;
+        }
+
+        /// <summary>
+        /// Pastes the clipboard's values, number formats or formats from this range's top-left cell, and selects what was pasted.
+        /// </summary>
+        public dynamic PasteSpecial(XlPasteType Paste = XlPasteType.xlPasteValues, XlPasteSpecialOperation Operation = XlPasteSpecialOperation.xlPasteSpecialOperationNone, object SkipBlanks = null, object Transpose = null)
+        {
+            XlRange source = app.clipboard;
+            var target = new XlRange(app, Sheet, Row1, Col1, Row1 + source.Row2 - source.Row1, Col1 + source.Col2 - source.Col1);
+            for (int r = 0; r <= source.Row2 - source.Row1; r++)
+                for (int c = 0; c <= source.Col2 - source.Col1; c++)
+                {
+                    ExcelRange from = source.ws.Cells[source.Row1 + r, source.Col1 + c], to = ws.Cells[Row1 + r, Col1 + c];
+                    if (Paste != XlPasteType.xlPasteFormats)
+                        SetCell(to, source.CellValue(source.Row1 + r, source.Col1 + c));
+                    if (Paste == XlPasteType.xlPasteFormats && source.ws.Workbook == ws.Workbook)
+                        to.StyleID = from.StyleID;
+                    else if (Paste != XlPasteType.xlPasteValues)
+                        to.Style.Numberformat.Format = from.Style.Numberformat.Format;
+                }
+            target.Select();
+            if (app.Calculation == XlCalculation.xlCalculationAutomatic)
+                Sheet.book.Calculate();
+            return true;
+        }
+
+        /// <summary>
+        /// Fills the destination from this cell: its formula shifted as R1C1 keeps it, or its value.
+        /// </summary>
+        public dynamic AutoFill(Range Destination, object Type = null)
+        {
+            var target = (XlRange)Destination;
+            string formula = ws.Cells[Row1, Col1].FormulaR1C1;
+            object value = ws.Cells[Row1, Col1].Value;
+            for (int r = target.Row1; r <= target.Row2; r++)
+                for (int c = target.Col1; c <= target.Col2; c++)
+                    if (!string.IsNullOrEmpty(formula))
+                        ws.Cells[r, c].FormulaR1C1 = formula;
+                    else
+                        ws.Cells[r, c].Value = value;
+            if (app.Calculation == XlCalculation.xlCalculationAutomatic)
+                Sheet.book.Calculate();
+            return true;
+        }
+
+        /// <summary>
+        /// Filter buttons on the block's header row, from this range down to the last row in use.
+        /// </summary>
+        public dynamic AutoFilter()
+        {
+            ws.Cells[Row1, Col1, Math.Max(Row1, ws.Dimension?.End.Row ?? Row1), Math.Min(Col2, ws.Dimension?.End.Column ?? Col1)].AutoFilter = true;
+            return true;
+        }
+
+        /// <summary>
+        /// Widths to fit the columns' contents.
+        /// </summary>
+        public dynamic AutoFit()
+        {
+            if (ws.Dimension != null)
+                UsedCells.AutoFitColumns();
+            return true;
+        }
+    }
+
+    public class Font
+    {
+        readonly ExcelFont font;
+
+        internal Font(ExcelFont font) { this.font = font; }
+
+        public dynamic FontStyle
+        {
+            get => font.Bold ? "Bold" : "Regular";
+            set
+            {
+                font.Bold = Convert.ToString(value).Contains("Bold");
+                font.Italic = Convert.ToString(value).Contains("Italic");
+            }
+        }
+
+        public dynamic ColorIndex
+        {
+            get => font.Color.Indexed - 7;
+            set => font.Color.Indexed = Convert.ToInt32(value) + 7;
+        }
+
+        public dynamic Name
+        {
+            get => font.Name;
+            set => font.Name = Convert.ToString(value);
+        }
+
+        public dynamic Size
+        {
+            get => font.Size;
+            set => font.Size = Convert.ToSingle(value);
+        }
+    }
+
+    /// <summary>
+    /// A cell's fill: Excel's ColorIndex n is the workbook's indexed colour n + 7.
+    /// </summary>
+    public class Interior
+    {
+        readonly ExcelFill fill;
+
+        internal Interior(ExcelFill fill) { this.fill = fill; }
+
+        public dynamic ColorIndex
+        {
+            get => fill.BackgroundColor.Indexed - 7;
+            set
+            {
+                fill.PatternType = ExcelFillStyle.Solid;
+                fill.BackgroundColor.Indexed = Convert.ToInt32(value) + 7;
+            }
+        }
+
+        public dynamic Pattern
+        {
+            get => fill.PatternType == ExcelFillStyle.Solid ? XlPattern.xlPatternSolid : (XlPattern)0;
+            set => fill.PatternType = ExcelFillStyle.Solid;
+        }
+    }
+
+    public class Borders
+    {
+        readonly OfficeOpenXml.Style.Border border;
+
+        internal Borders(OfficeOpenXml.Style.Border border) { this.border = border; }
+
+        public Border this[XlBordersIndex Index] =>
+            new Border(Index == XlBordersIndex.xlEdgeLeft ? border.Left : Index == XlBordersIndex.xlEdgeTop ? border.Top : Index == XlBordersIndex.xlEdgeBottom ? border.Bottom : border.Right);
+    }
+
+    public class Border
+    {
+        readonly ExcelBorderItem item;
+
+        internal Border(ExcelBorderItem item) { this.item = item; }
+
+        public dynamic LineStyle
+        {
+            get => item.Style == ExcelBorderStyle.None ? 0 : XlLineStyle.xlContinuous;
+            set => item.Style = ExcelBorderStyle.Thin;
+        }
+
+        public dynamic Weight
+        {
+            get => item.Style == ExcelBorderStyle.Medium ? XlBorderWeight.xlMedium : 0;
+            set => item.Style = ExcelBorderStyle.Medium;
+        }
+    }
+
+    public class Comment
+    {
+        readonly ExcelComment comment;
+
+        internal Comment(ExcelComment comment) { this.comment = comment; }
+
+        public bool Visible
+        {
+            get => comment.Visible;
+            set => comment.Visible = value;
         }
     }
 }

@@ -74,6 +74,7 @@ namespace Microsoft.Office.Interop.Excel
         internal readonly ExcelPackage package;
         string fullName;
         Worksheet active;
+        internal bool visible = true;
 
         internal Workbook(Application app, ExcelPackage package, string fullName)
         {
@@ -82,7 +83,10 @@ namespace Microsoft.Office.Interop.Excel
             this.fullName = fullName;
             Worksheets = new Sheets(this);
             Names = new Names(this);
+            Windows = new Windows(this);
         }
+
+        public Windows Windows { get; }
 
         public string Name => System.IO.Path.GetFileName(fullName);
 
@@ -212,6 +216,51 @@ namespace Microsoft.Office.Interop.Excel
 
         public Range Cells => Range;
 
+        public Tab Tab => new Tab(ws);
+
+        public PageSetup PageSetup => new PageSetup(ws);
+
+        public void Select(object Replace = null) => Activate();
+
+        /// <summary>
+        /// Writes the sheet as one PDF page (".pdf" added to a name without it): each row of the used area as a line of its values.
+        /// </summary>
+        public void ExportAsFixedFormat(XlFixedFormatType Type, object Filename = null, object Quality = null, object IncludeDocProperties = null,
+            object IgnorePrintAreas = null, object From = null, object To = null, object OpenAfterPublish = null, object FixedFormatExtClassPtr = null)
+        {
+            string file = Convert.ToString(Filename);
+            if (!file.EndsWith(".pdf", StringComparison.OrdinalIgnoreCase))
+                file += ".pdf";
+            using (var document = new PdfSharp.Pdf.PdfDocument())
+            {
+                var page = document.AddPage();
+                using (var graphics = PdfSharp.Drawing.XGraphics.FromPdfPage(page))
+                {
+                    var font = new PdfSharp.Drawing.XFont("DejaVu Sans", 9);
+                    Range used = UsedRange;
+                    for (int r = 0; r < used.Rows.Count; r++)
+                    {
+                        var line = Enumerable.Range(0, used.Columns.Count).Select(c => Convert.ToString(((XlRange)used).CellValue(used.Row + r, used.Column + c), System.Globalization.CultureInfo.InvariantCulture));
+                        graphics.DrawString(string.Join("  ", line), font, PdfSharp.Drawing.XBrushes.Black, 40, 50 + 12 * r);
+                    }
+                }
+                document.Save(file);
+            }
+        }
+
+        /// <summary>
+        /// Removes the sheet; the sheet after it, else before it, becomes active.
+        /// </summary>
+        public void Delete()
+        {
+            var sheets = book.package.Workbook.Worksheets;
+            int index = sheets.ToList().IndexOf(ws);
+            bool wasActive = book.ActiveSheet == this;
+            sheets.Delete(ws);
+            if (wasActive && sheets.Count > 0)
+                new Worksheet(book, sheets.ElementAt(Math.Min(index, sheets.Count - 1))).Activate();
+        }
+
         public Range get_Range(object Cell1, object Cell2 = null) => Range[Cell1, Cell2];
 
         /// <summary>
@@ -228,6 +277,61 @@ namespace Microsoft.Office.Interop.Excel
         public override bool Equals(object obj) => obj is Worksheet other && other.ws == ws;
 
         public override int GetHashCode() => ws == null ? 0 : ws.GetHashCode();
+    }
+
+    public class Windows
+    {
+        readonly Workbook book;
+
+        internal Windows(Workbook book) { this.book = book; }
+
+        public Window this[object Index] => new Window(book);
+    }
+
+    /// <summary>
+    /// The workbook's window: hidden or shown; FreezePanes freezes the active sheet above and left of its active cell.
+    /// </summary>
+    public class Window
+    {
+        readonly Workbook book;
+
+        internal Window(Workbook book) { this.book = book; }
+
+        public bool Visible
+        {
+            get => book.visible;
+            set => book.visible = value;
+        }
+
+        public bool FreezePanes
+        {
+            get => false;
+            set
+            {
+                ExcelWorksheet ws = ((Worksheet)book.ActiveSheet).ws;
+                var cell = new ExcelAddressBase(ws.View.ActiveCell);
+                if (value)
+                    ws.View.FreezePanes(cell.Start.Row, cell.Start.Column);
+                else
+                    ws.View.UnFreezePanes();
+            }
+        }
+    }
+
+    /// <summary>
+    /// A sheet's tab: Excel's ColorIndex, shown in its palette's colour.
+    /// </summary>
+    public class Tab
+    {
+        readonly ExcelWorksheet ws;
+
+        internal Tab(ExcelWorksheet ws) { this.ws = ws; }
+
+        public dynamic ColorIndex
+        {
+            get => Array.IndexOf(Palette.Colors, ws.TabColor.ToArgb() & 0xFFFFFF) + 1;
+            set => ws.TabColor = Palette.Color(Convert.ToInt32(value));
+        }
     }
 
     public class Names
