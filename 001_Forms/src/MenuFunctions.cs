@@ -139,8 +139,27 @@ namespace ActuarialExcelAddin.Menus
       };
     }
 
+    /// <summary>
+    /// This function runs CreateResultSheet once for each row of the 'Batch' range: the scenario of the row
+    /// is put in the 'Scenario' variable (when there is one) and the IDs of the row are the preselected IDs.
+    /// </summary>
     public void BatchClick()
     {
+      var oApp = Globals.ThisAddIn.Application;
+      if (!MenuFunctionsUtilities.RangeNameExists("Batch"))
+      {
+        MessageBox.Show("'BATCH' range cannot be found. Processing will stop.", "Create Results Sheets");
+        return;
+      }
+      Excel.Range oBatch = oApp.Range["Batch", Type.Missing];
+      for (int iRow = 1; iRow <= oBatch.Rows.Count; iRow++)
+      {
+        if (MenuFunctionsUtilities.RangeNameExists("Scenario"))
+        {
+          oApp.Range["Scenario", Type.Missing].Value = oBatch.Range["A" + Convert.ToString(iRow), Type.Missing].Value;
+        }
+        CreateResultSheet(Convert.ToString(oBatch.Range["B" + Convert.ToString(iRow), Type.Missing].Value));
+      }
     }
 
     /// <summary>
@@ -887,10 +906,10 @@ namespace ActuarialExcelAddin.Menus
 
       zAddress = oApp.ActiveCell.Address;
       iPos = zAddress.IndexOf("$");
-      zAddress = zAddress.Substring(zAddress.Length - iPos);
+      zAddress = zAddress.Substring(iPos + 1);
       iPos = zAddress.IndexOf("$");
-      zAddress = zAddress.Substring(0, iPos - 1);
-      iCol = Convert.ToInt32(zAddress.Substring(1));
+      zAddress = zAddress.Substring(0, iPos);
+      iCol = Convert.ToInt32(zAddress[zAddress.Length - 1]);
       return zAddress.Substring(0, zAddress.Length - 1) + Convert.ToChar(iCol + Shift).ToString();
     }
 

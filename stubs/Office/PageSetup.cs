@@ -17,9 +17,9 @@ namespace Microsoft.Office.Interop.Excel
 
         public string PrintArea { set => printer.PrintArea = string.IsNullOrEmpty(value) ? null : ws.Cells[value.Replace("$", "")]; }
 
-        public string PrintTitleRows { set => printer.RepeatRows = string.IsNullOrEmpty(value) ? null : new ExcelAddress(value); }
+        public string PrintTitleRows { set { if (!string.IsNullOrEmpty(value)) printer.RepeatRows = new ExcelAddress(value); } }
 
-        public string PrintTitleColumns { set => printer.RepeatColumns = string.IsNullOrEmpty(value) ? null : new ExcelAddress(value); }
+        public string PrintTitleColumns { set { if (!string.IsNullOrEmpty(value)) printer.RepeatColumns = new ExcelAddress(value); } }
 
         public string LeftFooter { set => ws.HeaderFooter.OddFooter.LeftAlignedText = value; }
 

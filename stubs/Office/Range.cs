@@ -18,7 +18,7 @@ namespace Microsoft.Office.Interop.Excel
         dynamic Value { get; set; }
         dynamic Value2 { get; set; }
         dynamic Formula { get; set; }
-        dynamic FormulaR1C1 { get; set; }
+        dynamic FormulaR1C1 { set; }
         int Row { get; }
         int Column { get; }
         int Count { get; }
@@ -216,18 +216,11 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         /// <summary>
-        /// The formula in R1C1 style: references relative to the cell (R[1]C[-1]) or absolute (R2C3).
+        /// A formula in R1C1 style: references relative to the cell (R[1]C[-1]) or absolute (R2C3).
         /// </summary>
         public dynamic FormulaR1C1
         {
-            get => Read((r, c) => string.IsNullOrEmpty(ws.Cells[r, c].FormulaR1C1) ? CellValue(r, c) : "=" + ws.Cells[r, c].FormulaR1C1);
-            set => Write((object)value, (cell, v) =>
-            {
-                if (v is string s && s.StartsWith("="))
-                    cell.FormulaR1C1 = s.Substring(1);
-                else
-                    SetCell(cell, v);
-            });
+            set => Write((object)value, (cell, v) => SetCell(cell, v is string s ? Formulas.FromR1C1(s, cell.Start.Row, cell.Start.Column) : v));
         }
 
         object Read(Func<int, int, object> convert)
@@ -376,7 +369,7 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         /// <summary>
-        /// Pastes the clipboard's values, number formats or formats from this range's top-left cell, and selects what was pasted.
+        /// Pastes the clipboard's values, number formats or formats from this range's top-left cell; what was pasted is its sheet's selection.
         /// </summary>
         public dynamic PasteSpecial(XlPasteType Paste = XlPasteType.xlPasteValues, XlPasteSpecialOperation Operation = XlPasteSpecialOperation.xlPasteSpecialOperationNone, object SkipBlanks = null, object Transpose = null)
         {
@@ -393,24 +386,25 @@ namespace Microsoft.Office.Interop.Excel
                     else if (Paste != XlPasteType.xlPasteValues)
                         to.Style.Numberformat.Format = from.Style.Numberformat.Format;
                 }
-            target.Select();
+            ws.View.SelectedRange = target.Address.Replace("$", "");
+            ws.View.ActiveCell = ExcelCellAddress.GetColumnLetter(Col1) + Row1;
             if (app.Calculation == XlCalculation.xlCalculationAutomatic)
                 Sheet.book.Calculate();
             return true;
         }
 
         /// <summary>
-        /// Fills the destination from this cell: its formula shifted as R1C1 keeps it, or its value.
+        /// Fills the destination from this cell: its formula with the relative references moved, or its value.
         /// </summary>
         public dynamic AutoFill(Range Destination, object Type = null)
         {
             var target = (XlRange)Destination;
-            string formula = ws.Cells[Row1, Col1].FormulaR1C1;
+            string formula = ws.Cells[Row1, Col1].Formula;
             object value = ws.Cells[Row1, Col1].Value;
             for (int r = target.Row1; r <= target.Row2; r++)
                 for (int c = target.Col1; c <= target.Col2; c++)
                     if (!string.IsNullOrEmpty(formula))
-                        ws.Cells[r, c].FormulaR1C1 = formula;
+                        ws.Cells[r, c].Formula = Formulas.Shift(formula, r - Row1, c - Col1);
                     else
                         ws.Cells[r, c].Value = value;
             if (app.Calculation == XlCalculation.xlCalculationAutomatic)

@@ -84,6 +84,7 @@ namespace Microsoft.Office.Interop.Excel
             Worksheets = new Sheets(this);
             Names = new Names(this);
             Windows = new Windows(this);
+            new NameCacheReset(package.Workbook);
         }
 
         public Windows Windows { get; }
@@ -209,7 +210,7 @@ namespace Microsoft.Office.Interop.Excel
         public string Name
         {
             get => ws.Name;
-            set => ws.Name = value;
+            set => Formulas.RenameSheet(ws, value);
         }
 
         public Range Range => new XlRange(book.app, this, 1, 1, ExcelPackage.MaxRows, ExcelPackage.MaxColumns);
@@ -231,12 +232,14 @@ namespace Microsoft.Office.Interop.Excel
             string file = Convert.ToString(Filename);
             if (!file.EndsWith(".pdf", StringComparison.OrdinalIgnoreCase))
                 file += ".pdf";
+            if (PdfSharp.Fonts.GlobalFontSettings.FontResolver == null)
+                PdfSharp.Fonts.GlobalFontSettings.FontResolver = new SystemFont();
             using (var document = new PdfSharp.Pdf.PdfDocument())
             {
                 var page = document.AddPage();
                 using (var graphics = PdfSharp.Drawing.XGraphics.FromPdfPage(page))
                 {
-                    var font = new PdfSharp.Drawing.XFont("DejaVu Sans", 9);
+                    var font = new PdfSharp.Drawing.XFont("Arial", 9);
                     Range used = UsedRange;
                     for (int r = 0; r < used.Rows.Count; r++)
                     {
@@ -374,5 +377,15 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         public void Delete() => book.package.Workbook.Names.Remove(name.Name);
+    }
+
+    /// <summary>
+    /// The font of the exported pages, whatever family is asked for: the system's DejaVu Sans.
+    /// </summary>
+    internal class SystemFont : PdfSharp.Fonts.IFontResolver
+    {
+        public PdfSharp.Fonts.FontResolverInfo ResolveTypeface(string familyName, bool bold, bool italic) => new PdfSharp.Fonts.FontResolverInfo("DejaVuSans");
+
+        public byte[] GetFont(string faceName) => File.ReadAllBytes(Directory.GetFiles("/usr/share/fonts", "DejaVuSans.ttf", SearchOption.AllDirectories).First());
     }
 }

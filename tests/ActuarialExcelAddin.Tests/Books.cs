@@ -56,6 +56,7 @@ namespace ActuarialExcelAddin.Tests
         public virtual void Dispose()
         {
             host.Close();
+            Directory.SetCurrentDirectory(Path.GetTempPath());
             Directory.Delete(dir, true);
         }
     }
