@@ -1204,8 +1204,12 @@ namespace ActuarialExcelAddin.Menus
       pform.Refresh();
     }
 
+    /// <summary>
+    /// This function opens the add-in's download page on the update server.
+    /// </summary>
     internal void UpdateSoftware()
     {
+      System.Diagnostics.Process.Start(Utilities.Constants.SOFTWAREURL);
     }
 
     /// <summary>

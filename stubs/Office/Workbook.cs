@@ -300,10 +300,19 @@ namespace Microsoft.Office.Interop.Excel
 
         internal Window(Workbook book) { this.book = book; }
 
+        /// <summary>
+        /// A hidden workbook's window gives way: the last other visible workbook becomes active.
+        /// </summary>
         public bool Visible
         {
             get => book.visible;
-            set => book.visible = value;
+            set
+            {
+                book.visible = value;
+                Workbook shown = book.app.Workbooks.Cast<Workbook>().LastOrDefault(b => b.visible);
+                if (!value && book.app.ActiveWorkbook == book && shown != null)
+                    shown.Activate();
+            }
         }
 
         public bool FreezePanes

@@ -1,7 +1,9 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using ExcelHost;
 using OfficeOpenXml;
+using Utilities;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -13,6 +15,21 @@ namespace ActuarialExcelAddin.Tests
     /// </summary>
     public class HostFixture : IDisposable
     {
+        /// <summary>
+        /// The user's data folder in the registry, as the run found it.
+        /// </summary>
+        protected static readonly string DataFolderBefore = LicenceKeyExtractor.GetRegistryValue(0, "Data").ToString();
+
+        /// <summary>
+        /// The add-in's data folder for the whole run: a temporary folder, in the registry while Constants reads it once, as at Excel's start.
+        /// </summary>
+        static HostFixture()
+        {
+            LicenceKeyExtractor.SetRegistryValue(0, "Data", Path.Combine(Path.GetTempPath(), "aea-tests-data-" + Process.GetCurrentProcess().Id));
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Constants).TypeHandle);
+            LicenceKeyExtractor.SetRegistryValue(0, "Data", DataFolderBefore);
+        }
+
         protected readonly string dir = Path.Combine(Path.GetTempPath(), "aea-tests-" + Guid.NewGuid().ToString("N"));
         protected readonly Host host;
 
@@ -28,7 +45,17 @@ namespace ActuarialExcelAddin.Tests
         /// </summary>
         protected string DataBook(string file, string sheet, object[][] rows, params string[] namesAndAddresses)
         {
-            string path = Path.Combine(dir, file);
+            string path = Book(Path.Combine(dir, file), sheet, rows, namesAndAddresses);
+            host.Open(path);
+            host.Application.Workbooks["book.xlsx"].Activate();
+            return path;
+        }
+
+        /// <summary>
+        /// Makes a workbook of one sheet from rows of values (row 1 first), with names over A1-style addresses.
+        /// </summary>
+        protected static string Book(string path, string sheet, object[][] rows, params string[] namesAndAddresses)
+        {
             using (var package = new ExcelPackage())
             {
                 ExcelWorksheet ws = package.Workbook.Worksheets.Add(sheet);
@@ -39,8 +66,6 @@ namespace ActuarialExcelAddin.Tests
                     package.Workbook.Names.Add(namesAndAddresses[i], ws.Cells[namesAndAddresses[i + 1]]);
                 package.SaveAs(new FileInfo(path));
             }
-            host.Open(path);
-            host.Application.Workbooks["book.xlsx"].Activate();
             return path;
         }
 

@@ -56,6 +56,17 @@ namespace ActuarialExcelAddin.Tests
 
         public static readonly Action<Form> OK = form => form.DialogResult = DialogResult.OK;
 
+        /// <summary>
+        /// OK, keeping the message box's text.
+        /// </summary>
+        public static Action<Form> OKAndRead(List<string> texts) => form =>
+        {
+            texts.Add((string)form.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form));
+            OK(form);
+        };
+
+        public static Control Find(Form form, string name) => All(form).First(c => c.Name == name || c.GetType().Name == name);
+
         static IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
     }
 }

@@ -18,10 +18,11 @@ namespace Utilities
 
         public static readonly string DocPath = DataPath + "ActuarialExcelAddin.pdf";
 
-        // The update server: its version file ("name date" lines, in the order of paths) and the data files
+        // The update server: its version file ("name date" lines, in the order of paths), the data files and the add-in's download page
         public const string VERSIONFILENAME = "version.txt";
         public static string VERSIONFILEURL => Properties.Settings.Default.update_server + VERSIONFILENAME;
         public static string[] urls => FILENAMES.Select(f => Properties.Settings.Default.update_server + Uri.EscapeDataString(f)).ToArray();
+        public static string SOFTWAREURL => Properties.Settings.Default.update_server + "download.html";
 
         private static string FindDataPath()
         {
