@@ -27,7 +27,6 @@ namespace Microsoft.Office.Interop.Excel
         Range Cells { get; }
         Range EntireColumn { get; }
         string Address { get; }
-        Worksheet Worksheet { get; }
         RangeIndexer End { get; }
         Range get_End(XlDirection Direction);
         RangeIndexer Offset { get; }
@@ -142,8 +141,6 @@ namespace Microsoft.Office.Interop.Excel
         public Range Cells => new XlRange(app, Sheet, Row1, Col1, Row2, Col2);
 
         public Range EntireColumn => new XlRange(app, Sheet, 1, Col1, ExcelPackage.MaxRows, Col2);
-
-        public Worksheet Worksheet => Sheet;
 
         /// <summary>
         /// As Excel writes it: "$B$3", "$A$1:$C$4".

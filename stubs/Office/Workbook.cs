@@ -215,8 +215,6 @@ namespace Microsoft.Office.Interop.Excel
 
         public Range Range => new XlRange(book.app, this, 1, 1, ExcelPackage.MaxRows, ExcelPackage.MaxColumns);
 
-        public Range Cells => Range;
-
         public Tab Tab => new Tab(ws);
 
         public PageSetup PageSetup => new PageSetup(ws);
