@@ -116,8 +116,7 @@ namespace Microsoft.Office.Interop.Excel
             }
             if (sheet == null)
                 throw new System.Runtime.InteropServices.COMException("No sheet for " + reference);
-            ExcelNamedRange name = sheet.ws.Names.FirstOrDefault(n => string.Equals(n.Name, address, StringComparison.OrdinalIgnoreCase))
-                ?? sheet.Parent.package.Workbook.Names.FirstOrDefault(n => string.Equals(n.Name, address, StringComparison.OrdinalIgnoreCase));
+            ExcelNamedRange name = Names.Find(sheet.ws.Names, address) ?? Names.Find(sheet.Parent.package.Workbook.Names, address);
             if (name != null && name.Worksheet != null)
                 return new XlRange(this, sheet.Parent.FindSheet(name.Worksheet.Name), name.Start.Row, name.Start.Column, name.End.Row, name.End.Column);
             if (!ExcelCellBase.IsValidAddress(address.Replace("$", "")) && !Regex.IsMatch(address, @"^\$?\d+:\$?\d+$|^\$?[A-Za-z]+:\$?[A-Za-z]+$"))

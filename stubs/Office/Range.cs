@@ -254,6 +254,14 @@ namespace Microsoft.Office.Interop.Excel
             for (int r = Row1; r <= Row2; r++)
                 for (int c = Col1; c <= Col2; c++)
                     set(ws.Cells[r, c], value is object[,] a ? a[r - Row1 + a.GetLowerBound(0), c - Col1 + a.GetLowerBound(1)] : value);
+            Recalculate();
+        }
+
+        /// <summary>
+        /// Recalculates the workbook while calculation is automatic, as Excel does after a change.
+        /// </summary>
+        void Recalculate()
+        {
             if (app.Calculation == XlCalculation.xlCalculationAutomatic)
                 Sheet.book.Calculate();
         }
@@ -335,8 +343,7 @@ namespace Microsoft.Office.Interop.Excel
         public dynamic Select()
         {
             Sheet.Activate();
-            ws.View.ActiveCell = ExcelCellAddress.GetColumnLetter(Col1) + Row1;
-            ws.View.SelectedRange = Address.Replace("$", "");
+            SetSelection(Address.Replace("$", ""));
             return true;
         }
 
@@ -348,9 +355,17 @@ namespace Microsoft.Office.Interop.Excel
             var selection = new ExcelAddressBase(ws.View.SelectedRange);
             if (Sheet.book.ActiveSheet != Sheet || Row1 < selection.Start.Row || Row1 > selection.End.Row || Col1 < selection.Start.Column || Col1 > selection.End.Column)
                 return Select();
-            ws.View.ActiveCell = ExcelCellAddress.GetColumnLetter(Col1) + Row1;
-            ws.View.SelectedRange = selection.Address;
+            SetSelection(selection.Address);
             return true;
+        }
+
+        /// <summary>
+        /// The sheet's selection, with this range's top-left cell as the active cell.
+        /// </summary>
+        void SetSelection(string selection)
+        {
+            ws.View.ActiveCell = ExcelCellAddress.GetColumnLetter(Col1) + Row1;
+            ws.View.SelectedRange = selection;
         }
 
         /// <summary>
@@ -383,10 +398,8 @@ namespace Microsoft.Office.Interop.Excel
                     else if (Paste != XlPasteType.xlPasteValues)
                         to.Style.Numberformat.Format = from.Style.Numberformat.Format;
                 }
-            ws.View.SelectedRange = target.Address.Replace("$", "");
-            ws.View.ActiveCell = ExcelCellAddress.GetColumnLetter(Col1) + Row1;
-            if (app.Calculation == XlCalculation.xlCalculationAutomatic)
-                Sheet.book.Calculate();
+            SetSelection(target.Address.Replace("$", ""));
+            Recalculate();
             return true;
         }
 
@@ -404,8 +417,7 @@ namespace Microsoft.Office.Interop.Excel
                         ws.Cells[r, c].Formula = Formulas.Shift(formula, r - Row1, c - Col1);
                     else
                         ws.Cells[r, c].Value = value;
-            if (app.Calculation == XlCalculation.xlCalculationAutomatic)
-                Sheet.book.Calculate();
+            Recalculate();
             return true;
         }
 

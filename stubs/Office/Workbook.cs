@@ -351,12 +351,17 @@ namespace Microsoft.Office.Interop.Excel
         internal Names(Workbook book) { this.book = book; }
 
         /// <summary>
+        /// A name of a workbook or sheet, whatever its case (EPPlus's names are case-insensitive, as Excel's); null when there is none.
+        /// </summary>
+        internal static ExcelNamedRange Find(ExcelNamedRangeCollection names, string name) => names.ContainsKey(name) ? names[name] : null;
+
+        /// <summary>
         /// The workbook's name, whatever its case; throws when there is none, as Excel does.
         /// </summary>
         public Name Item(object Index, object IndexLocal = null, object RefersTo = null)
         {
             string name = Convert.ToString(Index);
-            var found = book.package.Workbook.Names.FirstOrDefault(n => string.Equals(n.Name, name, StringComparison.OrdinalIgnoreCase));
+            var found = Find(book.package.Workbook.Names, name);
             return found == null ? throw new System.Runtime.InteropServices.COMException("No name " + name) : new Name(book, found);
         }
 
@@ -364,7 +369,7 @@ namespace Microsoft.Office.Interop.Excel
             object Category = null, object NameLocal = null, object RefersToLocal = null, object CategoryLocal = null, object RefersToR1C1 = null, object RefersToR1C1Local = null)
         {
             string name = Convert.ToString(Name);
-            var existing = book.package.Workbook.Names.FirstOrDefault(n => string.Equals(n.Name, name, StringComparison.OrdinalIgnoreCase));
+            var existing = Find(book.package.Workbook.Names, name);
             if (existing != null)
                 book.package.Workbook.Names.Remove(existing.Name);
             var range = (XlRange)(object)RefersTo;
