@@ -366,8 +366,8 @@ namespace ActuarialFunctions
             int mois = 0;
             int jour = 0;
             int annee = 0;
-            L = L.Substring(0, 1).ToLower();
             L = L.Equals("") ? "f" : L;
+            L = L.Substring(0, 1).ToLower();
             #endregion
             #region Decompose date
             annee = D.Year;
@@ -403,8 +403,8 @@ namespace ActuarialFunctions
         {
             #region Initialization
             int mois = 0;
-            L = L.Substring(0, 1).ToLower();
             L = L.Equals("") ? "f" : L;
+            L = L.Substring(0, 1).ToLower();
             #endregion
             #region Get the month
             mois = D.Month;
@@ -439,8 +439,8 @@ namespace ActuarialFunctions
             #region Initialization
             string Str = null;
             int mois = 0;
-            L = L.Substring(0, 1).ToLower();
             L = L.Equals("") ? "f" : L;
+            L = L.Substring(0, 1).ToLower();
             #endregion
             #region Get the quarter
             mois = D.Month;
@@ -1191,7 +1191,7 @@ namespace ActuarialFunctions
             [ExcelArgument(Name = "Code", Description = "1: YMPE; 2: Maximum retirement pension at age 65; 3: Basic exemption for the purposes of calculating the contribution; 4: Contribution rate for employee / employer; 5: Maximum contribution")] int Code_Opt = 1
         )
         {
-            return QPP(An, Code_Opt);
+            return QPP(An, Code_Opt == 0 ? 1D : Code_Opt);
         }
         #endregion
         #region Old Age Security
@@ -1264,6 +1264,7 @@ namespace ActuarialFunctions
         {
             #region Initialization
             int CODETABLE = Code_Opt == 0 ? 1 : Code_Opt;
+            Mois = Mois == 0 ? 13 : Mois; // Default value of month is 13 : average of the year
             Double valeur0 = 0;
             int compteur = 0;
             double sommeindices = 0;
@@ -1717,8 +1718,8 @@ namespace ActuarialFunctions
         )
         {
             #region Initialization
-            int Spread = Optional.Check(Spread_Opt, 5);
-            int NbSpread = Optional.Check(NbSpread_Opt, 10);
+            int Spread = Convert.ToInt32(Optional.Check(Spread_Opt, 5D));
+            int NbSpread = Convert.ToInt32(Optional.Check(NbSpread_Opt, 10D));
             int Numbrackets = 0;
             int minn = 0;
             int maxx = 0;
@@ -2303,7 +2304,7 @@ namespace ActuarialFunctions
             #region Variable declaration
             double result = 0;
             int i = 0;
-            int An = Convert.ToInt32(Ag2 - Ag1);
+            int An = (int)(Ag2 - Ag1);
             double FracAn = Utility.Frac(Ag2 - Ag1);
             #endregion
             #region Calculate sum
@@ -3217,7 +3218,7 @@ namespace ActuarialFunctions
         {
             #region Normalize variables
             double IndexFirstYear = Optional.Check(IndexFirstYear_Opt, 0.5);
-            double[] TxMAGA = Optional.Check(TxMAGA_Opt, new double[] { 1 });
+            double[] TxMAGA = Optional.Check(TxMAGA_Opt, new double[] { 0 });
             #endregion
             #region Variable declaration
             double result = 0;
@@ -3402,7 +3403,7 @@ namespace ActuarialFunctions
                 {
                     result += 'I';
                 }
-                else if (Car >= 210 && Car <= 210)
+                else if (Car >= 210 && Car <= 214)
                 {
                     result += 'O';
                 }
@@ -3932,7 +3933,7 @@ namespace ActuarialFunctions
             #region Initialization
             double result = 0;
             string rangetab = Globals.CstStatWSBourse + "Quotes'!Quotes";
-            int code = Optional.Check(Convert.ToInt32(Code_Opt), 1);
+            int code = Convert.ToInt32(Optional.Check(Code_Opt, 1D));
             long key = 100 * Dt.Year + Dt.Month;
             #endregion
             #region Return 0 until 1919 as no statistics exist prior to this year
