@@ -10,6 +10,7 @@ using OfficeOpenXml;
 using OfficeOpenXml.FormulaParsing;
 using OfficeOpenXml.FormulaParsing.Excel.Functions;
 using OfficeOpenXml.FormulaParsing.ExpressionGraph;
+using OfficeOpenXml.FormulaParsing.ExpressionGraph.FunctionCompilers;
 
 namespace ExcelHost
 {
@@ -23,17 +24,52 @@ namespace ExcelHost
         }
 
         /// <summary>
-        /// Every public static method of the add-in's public types, under its own name.
+        /// Every public static method of the add-in's public types, under its own name, and the compiler of their calls.
         /// </summary>
-        public static IEnumerable<ExcelDnaFunction> Of(Assembly addIn)
+        public static IFunctionModule Of(Assembly addIn)
         {
-            return addIn.GetExportedTypes()
+            var module = new Module();
+            foreach (MethodInfo m in addIn.GetExportedTypes()
                 .SelectMany(t => t.GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly))
-                .Where(m => !m.IsSpecialName && !m.IsGenericMethod)
-                .Select(m => new ExcelDnaFunction(m));
+                .Where(m => !m.IsSpecialName && !m.IsGenericMethod))
+                module.Functions[m.Name] = new ExcelDnaFunction(m);
+            module.CustomCompilers[typeof(ExcelDnaFunction)] = new Compiler();
+            return module;
         }
 
-        public string Name => method.Name;
+        class Module : FunctionsModule { }
+
+        [ThreadStatic]
+        static ExcelDnaFunction called;
+
+        /// <summary>
+        /// EPPlus asks this of the function a call names just before it compiles the call: the compiler takes the function from here.
+        /// </summary>
+        public override bool IsLookupFuction
+        {
+            get { called = this; return false; }
+        }
+
+        /// <summary>
+        /// Compiles a call's arguments as EPPlus does, but an argument left empty between commas is ExcelMissing, as in Excel-DNA
+        /// (EPPlus hands null for it, as for a reference to an empty cell, which stays ExcelEmpty).
+        /// </summary>
+        class Compiler : FunctionCompiler
+        {
+            public Compiler() : base(new ExcelDnaFunction(null), ParsingContext.Create()) { }   // EPPlus's base wants them; each call's own function is taken at its compile
+
+            public override CompileResult Compile(IEnumerable<Expression> children)
+            {
+                ExcelDnaFunction function = called;
+                var args = new List<FunctionArgument>();
+                foreach (Expression child in children)
+                    if (child.HasChildren)
+                        BuildFunctionArguments(child.Compile(), args);
+                    else
+                        args.Add(new FunctionArgument(ExcelMissing.Value));
+                return function.Execute(args, Context);
+            }
+        }
 
         public override CompileResult Execute(IEnumerable<FunctionArgument> arguments, ParsingContext context)
         {

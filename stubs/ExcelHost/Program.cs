@@ -28,8 +28,7 @@ namespace ExcelHost
         {
             ExcelDnaUtil.Application = Application;
             functions.AutoOpen();
-            foreach (ExcelDnaFunction f in ExcelDnaFunction.Of(functions.GetType().Assembly))
-                Application.RegisterFunction(f.Name, f);
+            Application.RegisterFunctions(ExcelDnaFunction.Of(functions.GetType().Assembly));
         }
 
         /// <summary>

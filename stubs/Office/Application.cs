@@ -11,7 +11,7 @@ namespace Microsoft.Office.Interop.Excel
 {
     public class Application
     {
-        internal readonly List<KeyValuePair<string, ExcelFunction>> functions = new List<KeyValuePair<string, ExcelFunction>>();
+        internal readonly List<IFunctionModule> functions = new List<IFunctionModule>();
         internal XlRange clipboard;
         System.Windows.Forms.Form window;
 
@@ -81,13 +81,13 @@ namespace Microsoft.Office.Interop.Excel
         public Range get_Range(object Cell1, object Cell2 = null) => Range[Cell1, Cell2];
 
         /// <summary>
-        /// A worksheet function of an add-in, computed in every workbook (Excel-DNA's registration does this through the host).
+        /// An add-in's worksheet functions, computed in every workbook (Excel-DNA's registration does this through the host).
         /// </summary>
-        public void RegisterFunction(string name, ExcelFunction function)
+        public void RegisterFunctions(IFunctionModule module)
         {
-            functions.Add(new KeyValuePair<string, ExcelFunction>(name, function));
+            functions.Add(module);
             foreach (Workbook wb in Workbooks)
-                wb.package.Workbook.FormulaParserManager.AddOrReplaceFunction(name, function);
+                wb.package.Workbook.FormulaParserManager.LoadFunctionModule(module);
         }
 
         public void Calculate()

@@ -48,8 +48,8 @@ namespace Microsoft.Office.Interop.Excel
 
         Workbook Opened(Workbook book)
         {
-            foreach (var f in app.functions)
-                book.package.Workbook.FormulaParserManager.AddOrReplaceFunction(f.Key, f.Value);
+            foreach (var m in app.functions)
+                book.package.Workbook.FormulaParserManager.LoadFunctionModule(m);
             books.Add(book);
             app.ActiveWorkbook = book;
             return book;

@@ -52,11 +52,11 @@ namespace ActuarialExcelAddin.Tests
         }
 
         /// <summary>
-        /// Makes a workbook of one sheet from rows of values (row 1 first), with names over A1-style addresses.
+        /// Makes a workbook of one sheet from rows of values (row 1 first), with names over A1-style addresses, or adds the sheet to it.
         /// </summary>
         protected static string Book(string path, string sheet, object[][] rows, params string[] namesAndAddresses)
         {
-            using (var package = new ExcelPackage())
+            using (var package = new ExcelPackage(new FileInfo(path)))
             {
                 ExcelWorksheet ws = package.Workbook.Worksheets.Add(sheet);
                 for (int r = 0; r < rows.Length; r++)
@@ -64,7 +64,7 @@ namespace ActuarialExcelAddin.Tests
                         ws.Cells[r + 1, c + 1].Value = rows[r][c];
                 for (int i = 0; i < namesAndAddresses.Length; i += 2)
                     package.Workbook.Names.Add(namesAndAddresses[i], ws.Cells[namesAndAddresses[i + 1]]);
-                package.SaveAs(new FileInfo(path));
+                package.Save();
             }
             return path;
         }

@@ -120,6 +120,25 @@ namespace ActuarialExcelAddin.Tests
         }
 
         [Fact]
+        public void OrdinaryInput_GivesTheDocumentedResult()
+        {
+            Book(System.IO.Path.Combine(dir, "Belvevel Stat.xlsm"), "QPPStat", new[] { new object[] { 2021, 61600, 14445, 3500, 0.059 } }, "QPPStat", "A1:E1");
+            DataBook("Belvevel Stat.xlsm", "AWEStat", new[] { Enumerable.Range(0, 14).Select(m => (object)(m == 0 ? 2021 : 1000 + m)).ToArray() }, "AWEStat", "A1:N1");
+            DataBook("Belvevel Stocks.xlsm", "Quotes", new[] { new object[] { 202002, 100.0, 7.0 } }, "Quotes", "A1:C1");
+            Assert.Equal(0.059, Eval("=RRQ(2021,4)"));
+            Assert.Equal(100.0, Eval("=MarketQuote(DATE(2020,2,29))"));
+            Assert.Equal("_20-29", Eval("=Grid(23,0,10)"));
+            Assert.Equal((double)Eval("=PVSal(50000,40,42,0.03,0.05)+0.7*50000*1.03^2/1.05^2.35"), (double)Eval("=PVSal(50000,40,42.7,0.03,0.05)"), 6);
+            Assert.Equal(Eval("=SumContrib(30,33,0.05,50000,0.03,0.04,0.08,40000,{0})"), Eval("=SumContrib(30,33,0.05,50000,0.03,0.04,0.08,40000)"));
+            Assert.Equal(1013.0, Eval("=AWE(2021)"));                                 // month 13: the year's average
+            Assert.Equal("5 août 2020", Eval("=FmtDate(DATE(2020,8,5))"));
+            Assert.Equal("Ode", Eval("=CleanString(\"Ôde\")"));
+            foreach (var (cell, value) in new[] { ("B1", 10), ("B2", 40), ("B3", 30), ("B4", 20), ("B5", 50), ("B6", 45) })
+                host.Type("Sheet1!" + cell + "=" + value);
+            Assert.Equal(115 / 3.0, (double)Eval("=AverageEarnings(3,B1:B6,,,,TRUE)"), 9);   // arguments left empty: their defaults
+        }
+
+        [Fact]
         public void MissingArguments_TakeTheirDefaults()
         {
             StatBook();
