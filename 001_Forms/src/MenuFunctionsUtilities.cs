@@ -50,13 +50,13 @@ namespace ActuarialExcelAddin.Menus
 
             while (id != null)
             {
-                id = Convert.ToString(xlApp.get_Range("Data!A" + Convert.ToString(row)).Value);
                 int realid = Convert.ToInt32(id);
                 if (ids.ContainsKey(realid))
                 {
                     nb_ids++;
                 }
                 row++;
+                id = Convert.ToString(xlApp.get_Range("Data!A" + Convert.ToString(row)).Value);
             }
             return nb_ids;
         }

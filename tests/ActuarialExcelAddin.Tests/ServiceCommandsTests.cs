@@ -64,7 +64,7 @@ namespace ActuarialExcelAddin.Tests
         {
             string served = Path.Combine(dir, "server");
             Directory.CreateDirectory(served);
-            File.WriteAllText(Path.Combine(served, "version.txt"), "BelvevelQx 2000-01-01\nBelvevelStat 2099-01-01\nBelvevelStocks 2000-01-01\n");
+            File.WriteAllText(Path.Combine(served, "version.txt"), "BelvevelQx 2000-01-01\nBelvevelStat 2099-01-01\nBelvevelStocks 2099-01-01\n");
             DataFile(Path.Combine(served, "Belvevel Stat.xlsm"), "CPPStat", 61600);
             int port = FreePort();
             using (Process server = Process.Start(new ProcessStartInfo("python3", $"-m http.server --bind 127.0.0.1 {port} --directory \"{served}\"") { UseShellExecute = false, RedirectStandardError = true }))
@@ -79,13 +79,17 @@ namespace ActuarialExcelAddin.Tests
                     {
                         before = new[] { "lBelvevelQx", "lBelvevelStat", "lBelvevelStocks" }.Select(n => Dialogs.Find(form, n).Text).ToArray();
                         ((CheckBox)Dialogs.Find(form, "CBBelvevelStat")).Checked = true;
+                        ((CheckBox)Dialogs.Find(form, "CBStocks")).Checked = true;     // not on the server: its download fails
                         Dialogs.Click("Update")(form);
                         after = new[] { "lBelvevelQx", "lBelvevelStat", "lBelvevelStocks" }.Select(n => Dialogs.Find(form, n).Text).ToArray();
                         Dialogs.Click("Close")(form);
                     });
-                    Assert.Equal(new[] { "Up to date", "Out of date", "Up to date" }, before);
-                    Assert.Equal(new[] { "-", "Up To Date", "-" }, after);
+                    Assert.Equal(new[] { "Up to date", "Out of date", "Out of date" }, before);
+                    Assert.Equal(new[] { "-", "Up To Date", "Error" }, after);
                     Assert.Equal(61600.0, Eval("=CPP(2020,1)"));
+                    Assert.True(host.Application.DisplayAlerts);
+                    Assert.Equal(100.0, host.Application.Range["'[Belvevel Stocks.xlsm]Quotes'!B1"].Value);   // the old file, still open
+                    Assert.Equal(new[] { "Deactivated" }, Dialogs.Answer(() => ribbon.Click("DisableFiles"), Dialogs.OK));
                 }
                 finally
                 {
@@ -98,8 +102,18 @@ namespace ActuarialExcelAddin.Tests
         public void UpdateData_NoServer_GivesTheFormsMessage()
         {
             Utilities.Properties.Settings.Default.update_server = $"http://127.0.0.1:{FreePort()}/";
-            var titles = Dialogs.Answer(() => ribbon.Click("UpdateData"), Dialogs.OK);
-            Assert.Equal("Downloaded the file", titles.First());
+            var titles = Dialogs.Answer(() => ribbon.Click("UpdateData"), Dialogs.OK, form => form.BeginInvoke((System.Action)(() =>
+            {
+                try
+                {
+                    Dialogs.Click("Update")(form);
+                }
+                finally
+                {
+                    Dialogs.Click("Close")(form);
+                }
+            })), Dialogs.OK);
+            Assert.Equal(new[] { "Downloaded the file", "Updating Data", "Downloaded the file" }, titles);   // the form opens, its Update says so again
         }
 
         [Fact]

@@ -115,6 +115,7 @@ namespace ActuarialExcelAddin.Tests
             Assert.True(res.Cells["A1:C4"].AutoFilter);
             Assert.Matches("<pane [^>]*topLeftCell=\"A2\"[^>]*state=\"frozen\"", res.WorksheetXml.OuterXml);
             Assert.Equal(System.Drawing.Color.FromArgb(0, 255, 0).ToArgb() & 0xFFFFFF, System.Convert.ToInt32(res.TabColor.ToArgb() & 0xFFFFFF));
+            Assert.Equal(3, MenuFunctionsUtilities.CountIDs(MenuFunctionsUtilities.DecomposeList("0-3")));   // the empty cell below the IDs is no ID 0
         }
 
         [Fact]

@@ -64,6 +64,7 @@ namespace ActuarialExcelAddin.Forms
             catch (Exception err)
             {
                 MessageBox.Show("Downloaded  the file error " + err.Message, "Downloaded the file", MessageBoxButtons.OK);
+                return;
             }
             string[] lines = File.ReadAllText(Constants.DataPath + Constants.VERSIONFILENAME).Replace('\r', ' ').Split('\n');
             DateTime[] dRemotes = new DateTime[Constants.filesCount];
@@ -123,7 +124,15 @@ namespace ActuarialExcelAddin.Forms
             using (WebClient myWebClient = new WebClient())
             {
                 myWebClient.Proxy = null;
-                myWebClient.DownloadFile(Constants.VERSIONFILEURL, Constants.DataPath + Constants.VERSIONFILENAME);
+                try
+                {
+                    myWebClient.DownloadFile(Constants.VERSIONFILEURL, Constants.DataPath + Constants.VERSIONFILENAME);
+                }
+                catch (Exception err)
+                {
+                    MessageBox.Show("Downloaded  the file error " + err.Message, "Downloaded the file", MessageBoxButtons.OK);
+                    return;
+                }
             }
             string[] lines = File.ReadAllText(Constants.DataPath + Constants.VERSIONFILENAME).Replace('\r', ' ').Split('\n');
             DateTime[] dRemotes = new DateTime[Constants.filesCount];
@@ -170,8 +179,11 @@ namespace ActuarialExcelAddin.Forms
                         {
                             Globals.ThisAddIn.Application.DisplayAlerts = false;
                             states[j].Text = "Downloading";
+                            // A failed download deletes its file: the data file is replaced only once the new one is here
+                            myWebClient.DownloadFile(url, Constants.paths[j] + ".tmp");
                             ((Microsoft.Office.Interop.Excel._Workbook)Globals.ThisAddIn.Workbooks[j]).Close(Missing.Value, Missing.Value, Missing.Value);
-                            myWebClient.DownloadFile(url, Constants.paths[j]);
+                            File.Copy(Constants.paths[j] + ".tmp", Constants.paths[j], true);
+                            File.Delete(Constants.paths[j] + ".tmp");
                             File.SetCreationTime(Constants.paths[j], dRemotes[j]);
                             Globals.ThisAddIn.Workbooks[j] = Globals.ThisAddIn.Application.Workbooks.Open(Constants.paths[j], Missing.Value, Missing.Value, Missing.Value, Missing.Value,
                                 Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, false, 
@@ -185,6 +197,8 @@ namespace ActuarialExcelAddin.Forms
                         catch (Exception ex)
                         {
                             Globals.ThisAddIn.Logger.WriteLog("Error in update software: " + ex.Message);
+                            states[j].Text = "Error";
+                            Globals.ThisAddIn.Application.DisplayAlerts = true;
                         }
                     }
                 }
