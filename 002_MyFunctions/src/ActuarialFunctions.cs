@@ -141,14 +141,14 @@ namespace ActuarialFunctions
         {
             try
             {
-                MessageBox.Show(string.Format("{0} {1}", "Date_in: ", Date_in));
+                System.Diagnostics.Debug.WriteLine(string.Format("{0} {1}", "Date_in: ", Date_in));
                 int Date_out = Convert.ToInt32(Date_in);
-                MessageBox.Show(string.Format("{0} {1}", "Date_out: ", Date_out));
+                System.Diagnostics.Debug.WriteLine(string.Format("{0} {1}", "Date_out: ", Date_out));
                 return Date_out;
             }
             catch (Exception e)
             {
-                MessageBox.Show(string.Format("{0} {1}", "Rejected: ", e));
+                System.Diagnostics.Debug.WriteLine(string.Format("{0} {1}", "Rejected: ", e));
                 return 0;
             }
         }
@@ -690,12 +690,12 @@ namespace ActuarialFunctions
             if (100 * mois2 + jour2 < 100 * mois1 + jour1) //  Alignment of Months and days
             {
                 dur = an2 - 1 - an1;
-                Date1 = new System.DateTime(an2 - 1, mois1, jour1);
+                Date1 = new System.DateTime(an2 - 1, mois1, Math.Min(jour1, System.DateTime.DaysInMonth(an2 - 1, mois1))); // February 29 in a year of 365 days: the 28
             }
             else
             {
                 dur = an2 - an1;
-                Date1 = new System.DateTime(an2, mois1, jour1);
+                Date1 = new System.DateTime(an2, mois1, Math.Min(jour1, System.DateTime.DaysInMonth(an2, mois1)));
             }
 
             System.TimeSpan nbj = Date2.Subtract(Date1); // Calculate the number of days remaining after conversions years to decimals
@@ -1327,6 +1327,7 @@ namespace ActuarialFunctions
                         valeur0 = lookup(An, tableindice, 15, false);
                         break;
                     case 3:
+                        Mois = Math.Min(Mois, 12); // Month 13: the year's 12 months, without their average
                         while (Mois > 0)
                         {
                             sommeindices += lookup(An, tableindice, Mois + 1, false);
@@ -1344,6 +1345,7 @@ namespace ActuarialFunctions
                         valeur0 = sommeindices / 12;
                         break;
                     case 4:
+                        Mois = Math.Min(Mois, 12); // Month 13: the year's 12 months, without their average
                         while (Mois > 0)
                         {
                             sommeindices += lookup(An, tableindice, Mois + 1, false);
@@ -1488,6 +1490,7 @@ namespace ActuarialFunctions
                         }
                         break;
                     case 3:
+                        mois = Math.Min(mois, 12); // Month 13: the year's 12 months, without their average
                         while (mois > 0)
                         {
                             somme_indices += lookup(An, table_indices, mois + 1, false);
@@ -1505,6 +1508,7 @@ namespace ActuarialFunctions
                         valeur0 = somme_indices / 12;
                         break;
                     case 4:
+                        mois = Math.Min(mois, 12); // Month 13: the year's 12 months, without their average
                         while (mois > 0)
                         {
                             somme_indices += lookup(An, table_indices, mois + 1, false);
@@ -2655,14 +2659,14 @@ namespace ActuarialFunctions
                     {
                         for (age = 1; age <= 120; age++)
                         {
-                            scale.SetValue(weight1 * (double)scale1.GetValue(age) + weight2 * (double)scale2.GetValue(age), age);
+                            scale.SetValue(weight1 * (double)scale1.GetValue(age, 1) + weight2 * (double)scale2.GetValue(age, 1), age, 1);
                         }
                     }
                     else
                     {
                         for (age = 1; age <= 120; age++)
                         {
-                            for (year = 1; year <= scaleEnd - scaleStart; year++)
+                            for (year = 1; year <= scaleEnd - scaleStart + 1; year++)
                             {
                                 scale.SetValue(weight1 * (double)scale1.GetValue(age, year) + weight2 * (double)scale2.GetValue(age, year), age, year);
                             }

@@ -91,7 +91,7 @@ namespace ActuarialFunctions
             // Number of payment before first indexation
             double aux = (freq * (tmp - age1 - differe));
             double aux1 = Math.Round(aux);
-            if ((aux1 - aux) < 0.0000001)
+            if (Math.Abs(aux1 - aux) < 0.0000001)
             {
                 aux = aux1;
             }
