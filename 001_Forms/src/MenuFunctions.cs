@@ -346,10 +346,9 @@ namespace ActuarialExcelAddin.Menus
         if (MenuFunctionsUtilities.FindWorksheet(zSName) != null)
         {
           oApp.StatusBar = "Processing ... deleting sheet." + zSName;
-          Excel.Application oApplicaitoin = Globals.ThisAddIn.Application;
-          oApplicaitoin.DisplayAlerts = false;
+          oApp.DisplayAlerts = false;
           oApp.ActiveWorkbook.Worksheets[zSName].Delete();
-          oApplicaitoin.DisplayAlerts = true;
+          oApp.DisplayAlerts = true;
         }
 
         //we are assuming that the Results sheet will always be in the first reference tab
@@ -379,8 +378,8 @@ namespace ActuarialExcelAddin.Menus
 
         Excel.Worksheet oSSheet = (Excel.Worksheet)oApp.Worksheets[zSName];
         oSSheet.Range["A1", Type.Missing].PasteSpecial(Excel.XlPasteType.xlPasteValuesAndNumberFormats, Excel.XlPasteSpecialOperation.xlPasteSpecialOperationNone, false, false);
-        Excel.Range oFRng = (Excel.Range)oSSheet.Range["A1", Type.Missing];
-        oFRng = (Excel.Range)oFRng.Range[oFRng, oFRng.End[Excel.XlDirection.xlToRight]];
+        Excel.Range oFRng = oSSheet.Range["A1", Type.Missing];
+        oFRng = oFRng.Range[oFRng, oFRng.End[Excel.XlDirection.xlToRight]];
         oFRng.HorizontalAlignment = Excel.XlHAlign.xlHAlignRight;
         oFRng.WrapText            = true;
         oFRng.Font.FontStyle      = "Bold";
@@ -431,7 +430,7 @@ namespace ActuarialExcelAddin.Menus
               oRunForm.Hide();
             return;
           }
-          else if (zIDsToRun.ContainsKey((Convert.ToInt32(Convert.ToInt32(oApp.Range["Data!A" + Convert.ToString(iRow), Type.Missing].Value))))) 
+          else if (zIDsToRun.ContainsKey(Convert.ToInt32(oApp.Range["Data!A" + Convert.ToString(iRow), Type.Missing].Value))) 
           {
             oRunForm.SetText("Processing row " + iCounter + " on " + zRows);
             oRunForm.Increment();
@@ -503,11 +502,11 @@ namespace ActuarialExcelAddin.Menus
         }
 
         //No longer pasting, but setting the right footer
-        ((dynamic)oApp.ActiveSheet.PageSetup).RightFooter = "&\"Arial,Bold\"&28" + zIDString2;
-        ((dynamic)oApp.ActiveSheet.PageSetup).HeaderMargin = oApp.InchesToPoints(0.25);
-        ((dynamic)oApp.ActiveSheet.PageSetup).BottomMargin = oApp.InchesToPoints(0.75);
-        ((dynamic)oApp.ActiveSheet.PageSetup).FooterMargin = oApp.InchesToPoints(0.25);
-        ((dynamic)oApp.ActiveSheet.PageSetup).FirstPageNumber = 1;
+        oApp.ActiveSheet.PageSetup.RightFooter = "&\"Arial,Bold\"&28" + zIDString2;
+        oApp.ActiveSheet.PageSetup.HeaderMargin = oApp.InchesToPoints(0.25);
+        oApp.ActiveSheet.PageSetup.BottomMargin = oApp.InchesToPoints(0.75);
+        oApp.ActiveSheet.PageSetup.FooterMargin = oApp.InchesToPoints(0.25);
+        oApp.ActiveSheet.PageSetup.FirstPageNumber = 1;
 
         stopWatch.Stop();
 
@@ -638,7 +637,7 @@ namespace ActuarialExcelAddin.Menus
         pForm.Show(excelHandle);
         pForm.SetText("Formattage");
         pForm.SetMaximum(15);
-        MiseEnPage((Excel.Worksheet)SourceSheet, 
+        MiseEnPage(SourceSheet, 
                    Excel.XlPageOrientation.xlLandscape, 
                    "", 
                    pForm);
@@ -666,10 +665,10 @@ namespace ActuarialExcelAddin.Menus
         // create named range "Data"
         if (MenuFunctionsUtilities.RangeNameExists("Data"))
         {
-          ((dynamic)oApp.ActiveWorkbook.Names).Item("Data", Type.Missing, Type.Missing).Delete();
+          oApp.ActiveWorkbook.Names.Item("Data", Type.Missing, Type.Missing).Delete();
         }
-        Excel.Range iRng = (Excel.Range)((dynamic)SourceSheet.Range["A1", Type.Missing]);
-        iRng = (Excel.Range)((dynamic)SourceSheet.Range[iRng, iRng.End[Excel.XlDirection.xlToRight]]);
+        Excel.Range iRng = SourceSheet.Range["A1", Type.Missing];
+        iRng = SourceSheet.Range[iRng, iRng.End[Excel.XlDirection.xlToRight]];
 
         iRng.HorizontalAlignment = Excel.XlHAlign.xlHAlignRight;
         iRng.VerticalAlignment = Excel.XlVAlign.xlVAlignBottom;
@@ -699,10 +698,7 @@ namespace ActuarialExcelAddin.Menus
                                       Type.Missing);
                                             //As the format is for all entries in this work a loop uses the formatting structure
         
-        string zSize = Convert.ToString(FirstColSize - 1);
-        
         //Main Formatting Section
-        string RngToBring = "A1:A" + Convert.ToString(FirstColSize - 1);
         int zCol = 0;
         for (zCol = 1; zCol <= FirstColSize; zCol++)
         {
@@ -721,10 +717,10 @@ namespace ActuarialExcelAddin.Menus
             pForm.SetText("Formattage de colonnes #" + Convert.ToString(zCol));
             pForm.Increment();
             System.Windows.Forms.Application.DoEvents();
-            var CurrCell = MenuFunctionsUtilities.RowToCol(zCol) + "1";
+            var CurrCell = MenuFunctionsUtilities.ColToLetter(zCol) + "1";
             Excel.Range ColNameCell = iFirstRow.Range[CurrCell];
             string ColName = MenuFunctionsUtilities.CleanString(Convert.ToString(ColNameCell.Value).ToUpper());
-            Excel.Range iRange = oApp.Range[MenuFunctionsUtilities.RowToCol(zCol) + "1", Type.Missing];
+            Excel.Range iRange = oApp.Range[MenuFunctionsUtilities.ColToLetter(zCol) + "1", Type.Missing];
             Excel.Range iRRange = iRange.Offset[FirstColSize, Type.Missing];
             iRRange = oApp.Range[iRange, iRRange];
             ColName = MenuFunctionsUtilities.CleanString(iRange.Value).ToUpper();
@@ -764,11 +760,11 @@ namespace ActuarialExcelAddin.Menus
         int varRow = 1;
         int i = 0;
         string CellStr;
-        iROutSheet = (Excel.Range)oOutSheet.Range["A1", Type.Missing];
+        iROutSheet = oOutSheet.Range["A1", Type.Missing];
         for (i = 0; i <= FirstColSize - 1; i++)
         {
           // HERE we are just transposing the data.
-          var CurrCell = (dynamic)oOutSheet.Range[MenuFunctionsUtilities.RowToCol(varCol) + Convert.ToString(varRow + i), Type.Missing];
+          var CurrCell = oOutSheet.Range[MenuFunctionsUtilities.ColToLetter(varCol) + Convert.ToString(varRow + i), Type.Missing];
           CurrCell.FormulaR1C1 = "=Data!R[" + (-i) + "]C[" + i + "]";
           pForm.SetText("Transposition #" + Convert.ToString(i));
           pForm.Increment();
@@ -776,14 +772,14 @@ namespace ActuarialExcelAddin.Menus
         }
 
         /* Puts the first ID in B1 and names it 'Id' */
-        iROutSheet = (Excel.Range)oOutSheet.Range["B1", Type.Missing];
+        iROutSheet = oOutSheet.Range["B1", Type.Missing];
         oApp.ActiveWorkbook.Names.Add("Id", iROutSheet, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
         iROutSheet.FormulaR1C1 = "=Data!R[1]C[-1]";
         iROutSheet.Copy(Type.Missing);
         iROutSheet.PasteSpecial(Excel.XlPasteType.xlPasteValues, Excel.XlPasteSpecialOperation.xlPasteSpecialOperationNone, false, false);
         
         /* Here we look over the values we did not get */
-        iROutSheet = (Excel.Range)((dynamic)oOutSheet.Range["B2", Type.Missing]);
+        iROutSheet = oOutSheet.Range["B2", Type.Missing];
         iROutSheet.FormulaR1C1 = "=VLOOKUP(Id,Data,ROW(),FALSE)";
         CellStr = "B2:B" + Convert.ToString(FirstColSize);
         var defaultout = oOutSheet.Range[CellStr, Type.Missing];
@@ -795,7 +791,7 @@ namespace ActuarialExcelAddin.Menus
         iROutSheet.HorizontalAlignment = Excel.XlHAlign.xlHAlignRight;
 
         iROutSheet.EntireColumn.AutoFit();
-        iROutSheet = ((dynamic)oOutSheet.Range["A1", Type.Missing]);
+        iROutSheet = oOutSheet.Range["A1", Type.Missing];
         iROutSheet = iROutSheet.Range[iROutSheet, iROutSheet.End[Excel.XlDirection.xlDown]];
         //setting the highlight and border for the excel sheet
         iROutSheet.HorizontalAlignment = Excel.XlHAlign.xlHAlignLeft;
@@ -1226,9 +1222,6 @@ namespace ActuarialExcelAddin.Menus
     /// </summary>
     internal void OpenDoc()
     {
-      int id = 0;
-      string st1 = id.ToString();
-
       System.Diagnostics.Process.Start(Utilities.Constants.DocPath);
     }
 

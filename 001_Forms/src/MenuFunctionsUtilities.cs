@@ -98,17 +98,14 @@ namespace ActuarialExcelAddin.Menus
         {
             System.Collections.Generic.Dictionary<int, bool> new_list = new System.Collections.Generic.Dictionary<int, bool>();
             string[] pieces = list.Split(',');
-            string piece = "";
             //For each section of the list, get each id of it.
-            foreach (string section_list in pieces)
+            foreach (string piece in pieces)
             {
-                piece = section_list;
                 //If it is a range in the form xxxxx-xxxxx
                 if (piece.Contains("-"))
                 {
-                    string minB = piece.Split('-')[0]; //The first operant
+                    int Min = Convert.ToInt32(piece.Split('-')[0]); //The first operant
                     int Max = Convert.ToInt32(piece.Split('-')[1]); //The second operant
-                    int Min = Convert.ToInt32(minB);
                     if (Min > Max)
                     {
                         int temporary = Min;
@@ -131,7 +128,6 @@ namespace ActuarialExcelAddin.Menus
 
         public static string CleanString(string Nom)
         {
-            _ = Nom.Length;
             string s = "";
             foreach (char ch in Nom)
             {
@@ -194,24 +190,24 @@ namespace ActuarialExcelAddin.Menus
             return s;
         }
 
-        public static string RowToCol(int col)
+        public static string ColToLetter(int col)
         {
             char[] lett = new char[26] { 'A', 'B', 'C', 'D', 'E', 'F', 'G', 'H', 'I', 'J', 'K', 'L', 'M', 'N', 'O', 'P', 'Q', 'R', 'S', 'T', 'U', 'V', 'W', 'X', 'Y', 'Z' };
 
-            int c3 = Convert.ToInt32(Math.Floor((float)((col - 1) / 26f)));
+            int c3 = Convert.ToInt32(Math.Floor((col - 1) / 26f));
 
             int c2 = col - c3 * 26 - 1;
 
-            string letterr = null;
+            string letter = null;
             if (col > 26)
             {
-                letterr = Convert.ToString((char)lett[c3 - 1]) + Convert.ToString((char)lett[c2]);
+                letter = Convert.ToString(lett[c3 - 1]) + Convert.ToString(lett[c2]);
             }
             else
             {
-                letterr = Convert.ToString((char)lett[c2]);
+                letter = Convert.ToString(lett[c2]);
             }
-            return letterr;
+            return letter;
         }
 
         public static void InsertComment(Excel.Worksheet toComment, string txt)

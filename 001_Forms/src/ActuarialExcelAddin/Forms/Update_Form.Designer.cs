@@ -174,7 +174,7 @@ namespace ActuarialExcelAddin.Forms
             this.CBBelvevelStat.TabIndex = 15;
             this.CBBelvevelStat.Text = "BelvevelStat";
             this.CBBelvevelStat.UseVisualStyleBackColor = true;
-            this.CBBelvevelStat.CheckedChanged += new System.EventHandler(this.CBAubiStat_CheckedChanged);
+            this.CBBelvevelStat.CheckedChanged += new System.EventHandler(this.CBBelvevelStat_CheckedChanged);
             // 
             // CBBelvevelQx
             // 

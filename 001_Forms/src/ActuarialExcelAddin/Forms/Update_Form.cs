@@ -43,7 +43,7 @@ namespace ActuarialExcelAddin.Forms
             int i;
             var myWebClient = new WebClient();
             DateTime[] dLocals = new DateTime[Constants.filesCount];
-            for (i=0; i < 3;i++)
+            for (i=0; i < Constants.filesCount;i++)
             {
                 if (File.Exists(Constants.paths[i]))
                 {
@@ -56,7 +56,7 @@ namespace ActuarialExcelAddin.Forms
                 this.localDates[i].Text = dLocals[i].ToString("yyyy-MM-dd");
             }
             Refresh();
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12; ;
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
             try
             {
                 myWebClient.DownloadFile(Constants.VERSIONFILEURL, Constants.DataPath + Constants.VERSIONFILENAME);
@@ -108,7 +108,7 @@ namespace ActuarialExcelAddin.Forms
             Cursor.Current = Cursors.WaitCursor;
             int i;
             DateTime[] dLocals = new DateTime[Constants.filesCount];
-            for (i = 0; i < 3; i++)
+            for (i = 0; i < Constants.filesCount; i++)
             {
                 if (File.Exists(Constants.paths[i]))
                 {
@@ -218,7 +218,7 @@ namespace ActuarialExcelAddin.Forms
             }
         }
 
-        private void CBAubiStat_CheckedChanged(object sender, EventArgs e)
+        private void CBBelvevelStat_CheckedChanged(object sender, EventArgs e)
         {
             if (CBBelvevelStat.Checked)
             {
