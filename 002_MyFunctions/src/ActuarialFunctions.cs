@@ -757,7 +757,7 @@ namespace ActuarialFunctions
             int Code = Code_Opt == 0 ? 1 : Code_Opt;
             Object valeur0 = 0;
             double key = Dt.Year * 10000 + Dt.Month * 100 + Dt.Day;
-            string range = "'[Belvevel Stat.xlsm]ProxyStat'!ProxyStat";
+            string range = Globals.CstStatWS + "ProxyStat'!ProxyStat";
             #endregion
 
             #region Main calculation
@@ -807,7 +807,7 @@ namespace ActuarialFunctions
             #region Initialization
             bool Due = Optional.Check(Due_Opt, true);
             double Differe = Optional.Check(Differe_Opt, 0D);
-            double Freq = Optional.Check(Freq_Opt, 12D);
+            double Freq = Optional.Check(Freq_Opt, Globals.CstFreq);
             double[] Indexation = new double[1];
             Indexation[0] = 0;
             if (!(Indexation_Opt[0] is ExcelEmpty))
@@ -847,7 +847,7 @@ namespace ActuarialFunctions
             {
                 if (is_indexation_a_vector)
                 {
-                    indexationvalue = Utility.FindIndex(FirstDurIndex, ((double)i) / Freq, Indexation);
+                    indexationvalue = Utility.FindIndex(FirstDurIndex, i / Freq, Indexation);
                 }
                 if (!CertainReduced)
                 {
@@ -855,9 +855,9 @@ namespace ActuarialFunctions
                 }
                 else
                 {
-                    tPx = TPX(Age, Lx, ((double)i) / Freq) +  TQX(Age, Lx, ((double)i) / Freq) * Reversion;
+                    tPx = TPX(Age, Lx, i / Freq) +  TQX(Age, Lx, i / Freq) * Reversion;
                 }
-                result += tPx * VT(Interet, ((double)i) / Freq) * indexationvalue;
+                result += tPx * VT(Interet, i / Freq) * indexationvalue;
             }
             #endregion
             valeur0 = result / Freq;
@@ -888,7 +888,7 @@ namespace ActuarialFunctions
             int Code = Code_Opt == 0 ? 1 : Code_Opt;
             double Key = 0;
             double dt = 0;
-            string rangetab = "'[Belvevel Stat.xlsm]CIAStat'!CIAStat";
+            string rangetab = Globals.CstStatWS + "CIAStat'!CIAStat";
             dt = Date0.Year;
             Key = dt * 100 + Date0.Month;
             #endregion
@@ -1126,7 +1126,7 @@ namespace ActuarialFunctions
         {
             #region Initialization
             double valeur0 = 0;
-            string rangetab = "'[Belvevel Stat.xlsm]CPPStat'!CPPStat";
+            string rangetab = Globals.CstStatWS + "CPPStat'!CPPStat";
             int code = Convert.ToInt32(Optional.Check(Code_Opt, 1D));
             #endregion
             #region Main calculation
@@ -1159,9 +1159,8 @@ namespace ActuarialFunctions
         )
         {
             #region Initialization
-            string rangetab = "'[Belvevel Stat.xlsm]QPPStat'!QPPStat";
+            string rangetab = Globals.CstStatWS + "QPPStat'!QPPStat";
             int code = Convert.ToInt32(Optional.Check(Code_Opt, 1D));
-            An = Convert.ToInt32(An);
             #endregion
 
             #region Main calculation
@@ -1211,7 +1210,7 @@ namespace ActuarialFunctions
         )
         {
             #region Initialization
-            string rangetab = "'[Belvevel Stat.xlsm]OASStat'!OASStat";
+            string rangetab = Globals.CstStatWS + "OASStat'!OASStat";
             int CODETABLE = Code_Opt == 0 ? 1 : Code_Opt;
             #endregion
             #region Main calculation
@@ -1304,7 +1303,7 @@ namespace ActuarialFunctions
                         nomProvince = "TN";
                         break;
                 }
-                tableindice = "'[Belvevel Stat.xlsm]AWE" + nomProvince + "Stat'!AWE" + nomProvince + "Stat";
+                tableindice = Globals.CstStatWS + "AWE" + nomProvince + "Stat'!AWE" + nomProvince + "Stat";
                 #endregion
                 #region Calculation
                 switch (CODETABLE)
@@ -1424,8 +1423,8 @@ namespace ActuarialFunctions
         {
             #region Initialization
             double valeur0 = 0;
-            int i = Convert.ToInt32(Code_Opt == 0 ? 1 : Code_Opt); // Default value of code is 1 : month index
-            int mois = Convert.ToInt32(Mois_Opt == 0 ? 13 : Mois_Opt); // Default value of code is 13 : average 12-month index);
+            int i = Code_Opt == 0 ? 1 : Code_Opt; // Default value of code is 1 : month index
+            int mois = Mois_Opt == 0 ? 13 : Mois_Opt; // Default value of code is 13 : average 12-month index);
             int compteur = 0;
             double somme_indices = 0;
             double somme_indices_an_1 = 0;
@@ -1434,7 +1433,6 @@ namespace ActuarialFunctions
             #endregion
 
             #region Return 0 until 1914.  No standard set up prior to that date.  For provinces, 1979.  For index of the month, 1961.
-            An = Convert.ToInt32(An);
             if (An < 1914 | (An < 1979 && !string.IsNullOrEmpty(Region)))
             {
                 valeur0 = 0;
@@ -1470,7 +1468,7 @@ namespace ActuarialFunctions
                         nomProvince = "TN";
                         break;
                 }
-                table_indices = "'[Belvevel Stat.xlsm]CPI" + nomProvince + "Stat'!CPI" + nomProvince + "Stat";
+                table_indices = Globals.CstStatWS + "CPI" + nomProvince + "Stat'!CPI" + nomProvince + "Stat";
                 #endregion
                 #region Calculation
                 switch (i)
@@ -1584,7 +1582,6 @@ namespace ActuarialFunctions
             int CODETABLE = Code_Opt == 0 ? 1 : Code_Opt;
             string rangetab = Globals.CstImpotWS + "RPPLimits";
             double result = 0;
-            Year = Convert.ToInt32(Year);
             #endregion
             #region Main calculation
             if (Year < 1990 || CODETABLE < 1 || CODETABLE > 6)
@@ -1641,9 +1638,9 @@ namespace ActuarialFunctions
             #region Normalize data
 
             DtEmploi = new System.DateTime(DtEmploi.Year, 1, 1);
-            System.DateTime Date76 = new System.DateTime(1995, 12, 31);
+            System.DateTime dec1995 = new System.DateTime(1995, 12, 31);
             System.DateTime jan1YearTerm = new System.DateTime(DtCess.Year, 1, 1);
-            DtCess = ((Date76 < jan1YearTerm) ? Date76 : jan1YearTerm);
+            DtCess = ((dec1995 < jan1YearTerm) ? dec1995 : jan1YearTerm);
 
             #endregion
             #region Calculate the number of years before the limit of 76,666
@@ -1658,8 +1655,8 @@ namespace ActuarialFunctions
             {
                 DtAdh = new System.DateTime(DtAdh.Year, 1, 1);
                 TotCessPreOctobre2011 = 2000 * Math.Round(zDur(DtEmploi, DtCess, false), 0);//  qte d'années * période
-                System.DateTime jan1976 = new System.DateTime(1990, 1, 1);
-                postoct1990 = 1500 * ((jan1976 > DtAdh)  ? Math.Round(zDur(DtEmploi, DtAdh, false)) :  Math.Round(zDur(DtEmploi, jan1976, false)));// 1500 pour les années post 1990
+                System.DateTime jan1990 = new System.DateTime(1990, 1, 1);
+                postoct1990 = 1500 * ((jan1990 > DtAdh)  ? Math.Round(zDur(DtEmploi, DtAdh, false)) :  Math.Round(zDur(DtEmploi, jan1990, false)));// 1500 pour les années post 1990
                 result = TotCessPreOctobre2011 + postoct1990;
             }
             #endregion
@@ -1690,7 +1687,6 @@ namespace ActuarialFunctions
             string Nom;
             try
             {
-                Str.IndexOf(Sep);
 
                 Nom = Str.Substring(0, Str.IndexOf(Sep)).Trim();
             }
@@ -2373,7 +2369,7 @@ namespace ActuarialFunctions
             #region Initialization
             double annpaye = Optional.Check(annpaye_Opt, 120D); // 120 years
             double first_age_index = Optional.Check(first_age_index_Opt, -1D); // -1 exprime un argument vide
-            double freq = Optional.Check(freq_Opt, 12D); // Indexation/year
+            double freq = Optional.Check(freq_Opt, Globals.CstFreq); // Indexation/year
             bool due = Optional.Check(due_Opt, true);
             bool qxpre1 = Optional.Check(qxpre1_Opt, true);
             bool qxpre2 = Optional.Check(qxpre2_Opt, true);
@@ -2406,7 +2402,7 @@ namespace ActuarialFunctions
             }
 
             JS_fdClass myJLClass = new JS_fdClass(interet, age1, lx1, age2, lx2, differe, garantie, annpaye, indexation, first_age_index, fraction_first_index, freq, due, qxpre1, qxpre2, continuation_rate, k);
-            double valeur0 = (double)myJLClass.getSum() / freq;
+            double valeur0 = myJLClass.getSum() / freq;
             #endregion
 
             #region Check if qx discounted during deferment
@@ -2471,7 +2467,7 @@ namespace ActuarialFunctions
             double[] lx2 = Optional.Check<double>(lx2_Opt);
             double annpaye = Optional.Check(annpaye_Opt, 120D); // 120 years
             double first_age_index = Optional.Check(first_age_index_Opt, -1D); // =age1+d*1; -1 exprime un argument vide
-            double freq = Optional.Check(freq_Opt, 12D); // Indexation/year
+            double freq = Optional.Check(freq_Opt, Globals.CstFreq); // Indexation/year
             bool due = Optional.Check(due_Opt, true);
             bool qxpre = Optional.Check(qxpre_Opt, true);
             double pcmar = Optional.Check(pcmar_Opt, 1D);
@@ -2508,7 +2504,7 @@ namespace ActuarialFunctions
             }
 
             JSClass myJSClass = new JSClass(age1, lx1, interet, age2, lx2, reversion, garantie, differe, annpaye, indexation, first_age_index, freq, due, qxpre, certain_reduced, pcmar, fraction_first_index, k);
-            double valeur0 = (double)myJSClass.getSum() / freq;
+            double valeur0 = myJSClass.getSum() / freq;
             #endregion
             #region Check if qx discounted during deferment
             if (qxpre && differe > 0)
@@ -2548,7 +2544,7 @@ namespace ActuarialFunctions
         )
         {
             #region Initialization
-            string NomQx = Optional.Check(NomQx_Opt, "UP94ICA");
+            string NomQx = Optional.Check(NomQx_Opt, Globals.CstNomQx);
             string ProjectionScale = Optional.Check(ProjectionScale_Opt, "ECH_AA");
             int ProjectionBaseYear = Convert.ToInt32(Optional.Check(ProjectionBaseYear_Opt, 1994D));
             LXParams lxParams = new LXParams(Sexe, NomQx, AgeMove, Load, Projection, ProjectionScale, ProjectionBaseYear, AnEval, AgeEval);
@@ -2609,7 +2605,7 @@ namespace ActuarialFunctions
                 qx = getRangeValues(worksheet + tableName + "1", false);
                 qx1 = getRangeValues(worksheet + tableName + "1", false);
                 qx2 = getRangeValues(worksheet + tableName + "2", false);
-                for (age = 1; age <= 120; age++)
+                for (age = 1; age <= Globals.CstLenQx; age++)
                 {
                     qx.SetValue(weight1 * (double)qx1.GetValue(age, 1) + weight2 * (double)qx2.GetValue(age, 1), age, 1);
                 }
@@ -2657,14 +2653,14 @@ namespace ActuarialFunctions
                     scale2 = getRangeValues(scaleTab + ProjectionScale + "2", false);
                     if (!is2D)
                     {
-                        for (age = 1; age <= 120; age++)
+                        for (age = 1; age <= Globals.CstLenQx; age++)
                         {
                             scale.SetValue(weight1 * (double)scale1.GetValue(age, 1) + weight2 * (double)scale2.GetValue(age, 1), age, 1);
                         }
                     }
                     else
                     {
-                        for (age = 1; age <= 120; age++)
+                        for (age = 1; age <= Globals.CstLenQx; age++)
                         {
                             for (year = 1; year <= scaleEnd - scaleStart + 1; year++)
                             {
@@ -2679,7 +2675,7 @@ namespace ActuarialFunctions
                     if (AgeEval == 0)
                     {
                         // Static projection
-                        for (age = 1; age <= 120; age++)
+                        for (age = 1; age <= Globals.CstLenQx; age++)
                         {
                             qxProjected.SetValue((double)qx.GetValue(age, 1) * Math.Pow(1 - (double)scale.GetValue(age, 1), AnEval - ProjectionBaseYear), age, 1);
                         }
@@ -2687,7 +2683,7 @@ namespace ActuarialFunctions
                     else
                     {
                         // Dynamic projection
-                        for (age = 1; age <= 120; age++)
+                        for (age = 1; age <= Globals.CstLenQx; age++)
                         {
                             qxProjected.SetValue((double)qx.GetValue(age, 1) * Math.Pow(1 - (double)scale.GetValue(age, 1), AnEval - ProjectionBaseYear + age - AgeEval - 1), age, 1);
                         }
@@ -2698,7 +2694,7 @@ namespace ActuarialFunctions
                     nbYearsProjection = AnEval - ProjectionBaseYear;
                     firstScaleIndex = ProjectionBaseYear - scaleStart + 2;
                     lastScaleIndex = Math.Min(scaleEnd - scaleStart + 1, AnEval - scaleStart + 1);
-                    for (age = 1; age <= 120; age++)
+                    for (age = 1; age <= Globals.CstLenQx; age++)
                     {
                         factor = 1;
                         for (year = 0; year <= nbYearsProjection - 1; year++)
@@ -2711,7 +2707,7 @@ namespace ActuarialFunctions
                 else
                 {
                     firstScaleIndex = ProjectionBaseYear - scaleStart + 2;
-                    for (age = 1; age <= 120; age++)
+                    for (age = 1; age <= Globals.CstLenQx; age++)
                     {
                         factor = 1;
                         nbYearsProjection = AnEval - ProjectionBaseYear + age - AgeEval - 1;
@@ -2730,7 +2726,7 @@ namespace ActuarialFunctions
             if (Load != 0)
             {
                 Load = Math.Max(-1, Load);
-                for (age = 1; age <= 120; age++)
+                for (age = 1; age <= Globals.CstLenQx; age++)
                 {
                     double loadedQx = Utility.Clamp<double>((double)qxProjected.GetValue(age, 1) * (1 + Load), 0D, 1D);
                     qxProjected.SetValue(loadedQx, age, 1);
@@ -2741,17 +2737,17 @@ namespace ActuarialFunctions
             #region Apply the age move
             if (AgeMove > 0)
             {
-                for (age = 1; age <= 120; age++)
+                for (age = 1; age <= Globals.CstLenQx; age++)
                 {
-                    double movedQx = Utility.Clamp<double>((double)qxProjected.GetValue(Math.Max(1, Math.Min(age + AgeMove, 120)), 1), 0D, 1D);
+                    double movedQx = Utility.Clamp<double>((double)qxProjected.GetValue(Math.Max(1, Math.Min(age + AgeMove, Globals.CstLenQx)), 1), 0D, 1D);
                     qxProjected.SetValue(movedQx, age, 1);
                 }
             }
             if (AgeMove < 0)
             {
-                for (age = 120; age >= 1; age--)
+                for (age = Globals.CstLenQx; age >= 1; age--)
                 {
-                    double movedQx = Utility.Clamp<double>((double)qxProjected.GetValue(Math.Max(1, Math.Min(age + AgeMove, 120)), 1), 0D, 1D);
+                    double movedQx = Utility.Clamp<double>((double)qxProjected.GetValue(Math.Max(1, Math.Min(age + AgeMove, Globals.CstLenQx)), 1), 0D, 1D);
                     qxProjected.SetValue(movedQx, age, 1);
                 }
             }
@@ -2759,7 +2755,7 @@ namespace ActuarialFunctions
 
             #region Calculate the Lx
             lx[0] = 1000000;
-            for (age = 1; age <= 120; age++)
+            for (age = 1; age <= Globals.CstLenQx; age++)
             {
                 lx[age] = lx[age - 1] * (1 - (double)qxProjected.GetValue(age, 1));
             }
@@ -3239,25 +3235,25 @@ namespace ActuarialFunctions
             {
                 if (MAGA == 0)
                 {
-                    C = Tx1 * Sal / VT(TxSal, (double)i);
+                    C = Tx1 * Sal / VT(TxSal, i);
                 }
                 else
                 {
-                    double MAGAac = MAGA / VT(TxMAGA, (double)i); // MAGA accessoire
-                    double Sala = Sal / VT(TxSal, (double)i); // Salaire accessoire
+                    double MAGAac = MAGA / VT(TxMAGA, i); // MAGA accessoire
+                    double Sala = Sal / VT(TxSal, i); // Salaire accessoire
                     C = Tx1 * Math.Min(Sala, MAGAac); // contribution Accessoire
                     C2 = Tx2 * Math.Max(0, Sala - MAGAac);
                 }
-                result += (C + C2) / VT(TxInt, (double)(Ag2 - Ag1 - i - (1 - IndexFirstYear)));
+                result += (C + C2) / VT(TxInt, Ag2 - Ag1 - i - (1 - IndexFirstYear));
             }
             if (MAGA == 0)
             {
-                C = FracAn * Tx1 * Sal / VT(TxSal, (double)An);
+                C = FracAn * Tx1 * Sal / VT(TxSal, An);
             }
             else
             {
-                double MAGAac = MAGA / VT(TxMAGA, (double)An); // MAGA accessoire
-                double Sala = Sal / VT(TxSal, (double)An); // Salaire accessoire
+                double MAGAac = MAGA / VT(TxMAGA, An); // MAGA accessoire
+                double Sala = Sal / VT(TxSal, An); // Salaire accessoire
                 C = FracAn * Tx1 * Math.Min(Sala, MAGAac); // contribution Accessoire
                 C2 = FracAn * Tx2 * Math.Max(0, Sala - MAGAac);
             }
@@ -3364,11 +3360,9 @@ namespace ActuarialFunctions
             [ExcelArgument(Name = "String", Description = "String of characters")] string Nom
         )
         {
-            int Length = 0;
 
             string result = "";
 
-            Length = Nom.Length;
             foreach (char Car in Nom)
             {
                 if ((Car >= '0' && Car <= '9') || (Car >= 'A' && Car <= 'Z') || (Car >= 'a' && Car <= 'z'))
@@ -3725,7 +3719,6 @@ namespace ActuarialFunctions
             string Nom;
             try
             {
-                Str.IndexOf(Sep);
 
                 Nom = Str.Substring(0, Str.IndexOf(Sep)).Trim();
             }
@@ -3823,7 +3816,7 @@ namespace ActuarialFunctions
                 else
                 {
                     dur_partiel = Math.Min(1, AgeIns + zzDur - temp);
-                    lx_vie_actuelle = GetLx((double)temp, Lx) - GetLx((double)(temp + dur_partiel), Lx);
+                    lx_vie_actuelle = GetLx(temp, Lx) - GetLx(temp + dur_partiel, Lx);
                     result = result + lx_vie_actuelle * burial * VT(Interest, temp + dur_partiel / 2 - Age); // deaths are assumed in the middle of the period
                     i++; // next year
                 }
@@ -3913,7 +3906,7 @@ namespace ActuarialFunctions
         )
         {
             double tmpDuration = Optional.Check(zDur_Opt, 1D);
-            return Convert.ToDouble(1 - TPX(Age: Age, Lx: Lx, zDur_Opt: tmpDuration));
+            return 1 - TPX(Age: Age, Lx: Lx, zDur_Opt: tmpDuration);
         }
         #endregion
 

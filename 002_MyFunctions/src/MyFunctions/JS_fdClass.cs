@@ -76,8 +76,6 @@ namespace ActuarialFunctions
 
             must_index = Utility.IsIndexed(indexation);
 
-            periods_after_deferred = periods_after_deferred;
-
             tmp = 0.0;
             if (first_age_index == -1)
             {
@@ -135,7 +133,7 @@ namespace ActuarialFunctions
             {
                 periods_after_deferred++;
 
-                double temp = differe + (double)periods_after_deferred / freq;
+                double temp = differe + periods_after_deferred / freq;
 
                 age1_tmp = age1 + temp;
                 age2_tmp = age2 + temp;
@@ -191,7 +189,7 @@ namespace ActuarialFunctions
             }
             else
             {
-                double durrente = (double)periods_after_deferred / freq;
+                double durrente = periods_after_deferred / freq;
 
                 part_surv = p3;
 

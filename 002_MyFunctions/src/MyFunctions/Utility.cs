@@ -136,21 +136,21 @@ namespace ActuarialFunctions
         internal static double FindIndex(double First, double Last, double[] Indexation)
         {
             double FindIndex = 0;
-            double doe = 0;
+            double factor = 0;
 
             double kk = 0;
 
-            doe = 1;
+            factor = 1;
 
             if (Last >= First)
             {
                 for (kk = First; kk <= Last; kk++)
                 {
-                    doe = doe * (1 + FindTaux(kk, Indexation));
+                    factor = factor * (1 + FindTaux(kk, Indexation));
                 }
             }
 
-            FindIndex = doe;
+            FindIndex = factor;
             return FindIndex;
         }
 
