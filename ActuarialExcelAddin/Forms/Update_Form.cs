@@ -66,6 +66,10 @@ namespace ActuarialExcelAddin.Forms
                 MessageBox.Show("Downloaded  the file error " + err.Message, "Downloaded the file", MessageBoxButtons.OK);
                 return;
             }
+            finally
+            {
+                myWebClient.Dispose();
+            }
             string[] lines = File.ReadAllText(Constants.DataPath + Constants.VERSIONFILENAME).Replace('\r', ' ').Split('\n');
             DateTime[] dRemotes = new DateTime[Constants.filesCount];
             i = 0;

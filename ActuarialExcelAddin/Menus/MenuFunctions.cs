@@ -905,8 +905,8 @@ namespace ActuarialExcelAddin.Menus
       zAddress = zAddress.Substring(iPos + 1);
       iPos = zAddress.IndexOf("$");
       zAddress = zAddress.Substring(0, iPos);
-      iCol = Convert.ToInt32(zAddress[zAddress.Length - 1]);
-      return zAddress.Substring(0, zAddress.Length - 1) + Convert.ToChar(iCol + Shift).ToString();
+      iCol = oApp.Range[zAddress + "1", Type.Missing].Column;
+      return MenuFunctionsUtilities.ColToLetter(iCol + Shift);
     }
 
     /// <summary>
@@ -979,12 +979,12 @@ namespace ActuarialExcelAddin.Menus
         {
           string srcFolder = Convert.ToString(oApp.Range["_statement_folder", Type.Missing].Value);
 
-          zFolderName = "statement_" + srcFolder + "_" + (DateTime.Now.ToString("yyyyMMdd_hhmm"));
+          zFolderName = "statement_" + srcFolder + "_" + (DateTime.Now.ToString("yyyyMMdd_HHmm"));
         }
         else
         {
           //Ability to add the time and date to the call
-          zFolderName = "statement_" + DateTime.Now.ToString("yyyyMMdd_hhmm");
+          zFolderName = "statement_" + DateTime.Now.ToString("yyyyMMdd_HHmm");
         }
 
         if (Directory.Exists(zFolderName))
@@ -1148,7 +1148,7 @@ namespace ActuarialExcelAddin.Menus
 
         //choose the name of the workbook to be saved
         string savedName = oApp.ActiveWorkbook.Name;
-        savedName = savedName.Replace(".xls", "");
+        savedName = Path.GetFileNameWithoutExtension(savedName);
         savedName = savedName + "_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".pdf";
 
         // delete the file if it exists.
@@ -1234,7 +1234,7 @@ namespace ActuarialExcelAddin.Menus
       System.Windows.Forms.MessageBox.Show("Addin is now deactivated.", "Deactivated", MessageBoxButtons.OK);
     }
 
-    internal void OpenFiles()
+    internal bool OpenFiles()
     {
       try
       {
@@ -1252,14 +1252,13 @@ namespace ActuarialExcelAddin.Menus
         workbooks[2].Windows[1].Visible = false; // Hide BinStocks
 
         Globals.ThisAddIn.Workbooks = workbooks;
+        MessageBox.Show("Addin is now activated.", "Reactivated", MessageBoxButtons.OK);
+        return true;
       }
       catch (Exception ex)
       {
         MessageBox.Show("Error opening file: " + ex.Message);
-      }
-      finally
-      {
-        MessageBox.Show("Addin is now activated.", "Reactivated", MessageBoxButtons.OK);
+        return false;
       }
     }
 

@@ -201,7 +201,7 @@ namespace ActuarialExcelAddin.Menus
             string letter = null;
             if (col > 26)
             {
-                letter = Convert.ToString(lett[c3 - 1]) + Convert.ToString(lett[c2]);
+                letter = ColToLetter(c3) + Convert.ToString(lett[c2]);
             }
             else
             {

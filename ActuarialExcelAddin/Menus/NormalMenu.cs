@@ -86,6 +86,7 @@ namespace ActuarialExcelAddin.Menus
                 case "About":
                     ActuarialExcelAddin.Forms.AboutBox about = new ActuarialExcelAddin.Forms.AboutBox();
                     _ = about.ShowDialog();
+                    about.Dispose();
                     break;
 
                 case "UpdateData":
@@ -105,8 +106,8 @@ namespace ActuarialExcelAddin.Menus
                     break;
 
                 case "OpenFiles":
-                    menuFunctions.OpenFiles();
-                    Globals.ThisAddIn.Activate();
+                    if (menuFunctions.OpenFiles())
+                        Globals.ThisAddIn.Activate();
                     ribbon.Invalidate();
                     break;
 

@@ -54,9 +54,9 @@ namespace ActuarialExcelAddin.Tests
             File.Delete(Constants.AUBINSTOCKSPATH);
             var texts = new List<string>();
             Click("OpenFiles", Dialogs.OKAndRead(texts), Dialogs.OKAndRead(texts));
-            Assert.StartsWith("Error opening file: ", texts[0]);
+            Assert.StartsWith("Error opening file: ", Assert.Single(texts));
             Assert.Contains("Belvevel Stocks.xlsm", texts[0]);
-            Assert.Equal("Addin is now activated.", texts[1]);
+            Assert.True(ribbon.IsVisible("OpenFiles"));
         }
 
         [Fact]
@@ -165,12 +165,15 @@ namespace ActuarialExcelAddin.Tests
         public void About_ShowsProductVersionAndCopyright()
         {
             string[] labels = null;
+            Form about = null;
             Click("About", form =>
             {
+                about = form;
                 labels = new[] { "labelProductName", "labelVersion", "labelCopyright" }.Select(n => Dialogs.Find(form, n).Text).ToArray();
                 Dialogs.Click("OK")(form);
             });
             Assert.Equal(new[] { "Actuarial Excel Add-in", "Version 1.0.0.0", "Copyright © Actuarial Excel Add-in" }, labels);
+            Assert.True(about.IsDisposed);
         }
 
         /// <summary>

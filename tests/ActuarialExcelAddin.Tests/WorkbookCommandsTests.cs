@@ -55,7 +55,7 @@ namespace ActuarialExcelAddin.Tests
                 param.Cells["D1"].Value = "Base";
                 param.Cells["F1"].Value = "Interest rate (a long label)";
                 param.Cells["G1"].Value = 0.05;
-                param.Cells["G1"].Style.Numberformat.Format = "0.00%";
+                param.Cells["G1"].Style.Numberformat.Format = "0.0000000000%";
                 package.Workbook.Names.Add("PivotDescr", param.Cells["F1:G1"]);
                 package.SaveAs(new FileInfo(path));
             }
@@ -89,6 +89,7 @@ namespace ActuarialExcelAddin.Tests
             app.Range["ID"].Value = 3;
             Assert.Equal(60.0, app.Range["AGE"].Value);
             Assert.Equal(120.0, app.Range["Output!B2"].Value);
+            Assert.Equal("AAA", MenuFunctionsUtilities.ColToLetter(703));   // a Data column past ZZ
         }
 
         [Fact]
@@ -150,11 +151,13 @@ namespace ActuarialExcelAddin.Tests
         [Fact]
         public void ImprimerReleves_OnePdfPagePerIdMergedBesideTheWorkbook()
         {
+            string otherHalfOfDay = "statement_" + System.DateTime.Now.AddHours(System.DateTime.Now.Hour < 12 ? 12 : -12).ToString("yyyyMMdd_HHmm");
+            Directory.CreateDirectory(Path.Combine(dir, otherHalfOfDay));
             Dialogs.Answer(() => ribbon.Click("FeuilleInput"));
             Dialogs.Answer(() => ribbon.Click("ImprimerReleves"), Dialogs.OK, Dialogs.OK);
-            string merged = Directory.GetFiles(dir, "modelx_*.pdf").Single();
+            string merged = Directory.GetFiles(dir, "model_*.pdf").Single();
             Assert.Equal(3, PdfReader.Open(merged, PdfDocumentOpenMode.Import).PageCount);
-            Assert.Empty(Directory.GetDirectories(dir, "statement_*"));
+            Assert.Equal(Path.Combine(dir, otherHalfOfDay), Directory.GetDirectories(dir, "statement_*").Single());   // a run twelve hours before is kept
             ExcelWorksheet list = Saved().Worksheets["PDF_list"];
             Assert.Equal(new object[] { "ID", 1.0, 2.0, 3.0 }, Enumerable.Range(1, 4).Select(r => list.Cells[r, 1].Value));
         }
@@ -180,13 +183,14 @@ namespace ActuarialExcelAddin.Tests
         [Fact]
         public void CopierParametres_PastesValuesAndFormatsAtTheSelection()
         {
-            app.Range["Output!E5"].Select();
+            app.Range["Output!Z5"].Select();
             ribbon.Click("CopierParametres");
             ExcelWorksheet output = Saved().Worksheets["Output"];
-            Assert.Equal("Interest rate (a long label)", output.Cells["E5"].Value);
-            Assert.Equal(0.05, output.Cells["F5"].Value);
-            Assert.Equal("0.00%", output.Cells["F5"].Style.Numberformat.Format);
-            Assert.True(output.Column(5).Width > 20);
+            Assert.Equal("Interest rate (a long label)", output.Cells["Z5"].Value);
+            Assert.Equal(0.05, output.Cells["AA5"].Value);
+            Assert.Equal("0.0000000000%", output.Cells["AA5"].Style.Numberformat.Format);
+            Assert.True(output.Column(26).Width > 20);
+            Assert.True(output.Column(27).Width > 12);   // AA, the column after Z, autofitted too
         }
     }
 }
