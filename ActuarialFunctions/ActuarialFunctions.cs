@@ -86,7 +86,7 @@ namespace ActuarialFunctions
         {
             ExcelIntegration.RegisterUnhandledExceptionHandler(ex =>
             {
-                return "#VALUE!";
+                return ExcelError.ExcelErrorValue;
             });
 
             IntelliSenseServer.Install();

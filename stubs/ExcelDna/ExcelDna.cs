@@ -42,6 +42,14 @@ namespace ExcelDna.Integration
         private ExcelEmpty() { }
     }
 
+    /// <summary>
+    /// An error value a worksheet function returns to its cell.
+    /// </summary>
+    public enum ExcelError
+    {
+        ExcelErrorValue
+    }
+
     public static class ExcelDnaUtil
     {
         /// <summary>

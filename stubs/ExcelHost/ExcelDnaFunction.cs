@@ -93,6 +93,7 @@ namespace ExcelHost
                 case string s: return new CompileResult(s, DataType.String);
                 case bool b: return new CompileResult(b, DataType.Boolean);
                 case double[] a: return new CompileResult(a, DataType.Enumerable);
+                case ExcelError _: return new CompileResult(eErrorType.Value);
                 case null: return CompileResult.Empty;
                 default: return new CompileResult(System.Convert.ToDouble(result, CultureInfo.InvariantCulture), DataType.Decimal);
             }

@@ -28,6 +28,7 @@ namespace ActuarialExcelAddin.Tests
             Assert.Equal("#VALUE!", Eval("=CPP(2020,1)"));   // no statistics workbook open
             StatBook();
             Assert.Equal("#VALUE!", Eval("=CPP(2031,1)"));   // a year the table lacks
+            Assert.Equal(true, Eval("=ISERROR(CPP(2031,1))"));   // an error value, not its text
         }
 
         [Fact]
